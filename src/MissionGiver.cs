@@ -83,7 +83,7 @@ public class MissionGiver : Interactible
 
         ToggleHighlight(m_isAllowed);
 
-        ActivationType = m_isAllowed ? ActivationType.Interact : ActivationType.None;
+        ActivationType = m_isAllowed ? ActivationType.ON_INPUT : ActivationType.NONE;
 
         // The end-of-mission animation plays only when the giver becomes available again.
         if (m_isAllowed)

@@ -235,7 +235,7 @@ public class Vehicle : Interactible
 
     /// <summary>
     /// Order matters: explode and pay out while the transform is still in place, then leave the
-    /// spawner list and notify missions, and only then return to the pool.
+    /// spawner list, notify missions and tell VehicleDestroyed, and only then return to the pool.
     /// </summary>
     protected override void OnDeath()
     {
@@ -251,6 +251,7 @@ public class Vehicle : Interactible
 
         m_info.Note = "Destroy";
         NotifyMissionSytem();
+        base.OnDeath();
         
         ReturnToPool();
     }

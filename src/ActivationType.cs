@@ -1,0 +1,6 @@
+public enum ActivationType
+{
+    ON_TRIGGER,
+    ON_INPUT,
+    NONE
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks an enum field as a bit set, edited as flags in the inspector.
+/// </summary>
+public class EnumFlagAttribute : PropertyAttribute
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public interface IPoolable
+{
+    Transform GetTransform();
+    GameObject GetGameObject();
+    void OnInitFromPool(Pooler ownerPool);
+    void OnReturnToPool();
+}

@@ -1,0 +1,6 @@
+public enum PostProcessEffectName
+{
+    BLOOM,
+    CHROMATIC_ABERRATION,
+    LENS_DISTORTION
+}
