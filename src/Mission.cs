@@ -136,7 +136,8 @@ public abstract class Mission : MonoBehaviour
         }
        
         // Disabling the component stops Update, so the timer cannot fail a mission that has
-        // already ended.
+        // already ended; clearing it keeps a mission taken again from resuming the old countdown.
+        m_timer = 0;
         enabled = false;
     }
 

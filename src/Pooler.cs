@@ -68,6 +68,7 @@ public class Pooler
         // nothing.
         poolable.OnReturnToPool();
         m_activeList.Remove(poolable);
-        m_reservePool.Add(poolable);
+        // Once only: a PooDecal's OnDisable returns it again from within OnReturnToPool.
+        if (!m_reservePool.Contains(poolable)) m_reservePool.Add(poolable);
     }
 }

@@ -103,9 +103,9 @@ public class Projectile : Interactible
 			decal.Transform.position = collision.contacts[0].point + Vector3.up * 0.001f;
 			decal.Transform.up = collision.contacts[0].normal;
 
-			// Decals on moving objects are parented so they move with them.
-			if (setDecalParent)
-				decal.Transform.SetParent(collision.gameObject.transform);
+			// Decals on moving objects are parented so they move with them; others are unparented, as
+			// a pooled decal may still hang under the moving object it was last on.
+			decal.Transform.SetParent(setDecalParent ? collision.gameObject.transform : null);
 		}
 
 		if (m_soundPack != null)

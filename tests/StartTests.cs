@@ -22,6 +22,8 @@ public class StartTests : Game
         Assert.Same(bird.transform, bird.View.transform.parent);
         Assert.Same(bird, bird.InteractionHandler.GetComponentInParent<Bird>());
 
+        // ScenesLoaded was told: the level's acorn ran OnStart.
+        Assert.Same(Manager, Object.FindObjectOfType<Acorn>().Get("m_gameManager"));
         // The pools were made (five apples) and the level's spawner took its apples from them on ScenesLoaded.
         Assert.Equal(5, Object.FindObjectsOfType<Interactible>().Count(i => i.Info.SubCategory == "Apple"));
         Assert.Empty(Errors);

@@ -231,6 +231,10 @@ namespace UnityEngine
                 behaviour.Disable();
                 Application.StopRoutines(c => c.owner == behaviour);
             }
+            foreach (AudioSource source in m_components.OfType<AudioSource>())
+            {
+                source.Stop();
+            }
             foreach (Transform child in m_transform.m_children.ToArray())
             {
                 if (child.gameObject.m_activeSelf)

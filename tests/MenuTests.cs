@@ -1,0 +1,228 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class MenuTests : Game
+{
+    static string[] LoadedScenes() => Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name).ToArray();
+
+    // The main menu's objects by place: LoadingScreen holds DeleteSaveButton, Canvas, LoadingBar, StartText; Menu holds ContinueButton.
+    static GameObject MenuNode(string root, int child) => GameObject.Find(root).transform.GetChild(child).gameObject;
+
+    static string StartText => MenuNode("LoadingScreen", 3).GetComponent<Text>().text;
+
+    static OptionMenu Options => Object.FindObjectOfType<OptionMenu>();
+
+    [Fact]
+    public void LoadLevelPressedTwiceLoadsOnceAndReloadGameGoesBackToTheMenu()
+    {
+        SceneManager.LoadScene("Main_Menu");
+        Application.RunFrame();
+        LoadingManager.Instance.LoadLevel(Scenes.Level);
+        LoadingManager.Instance.LoadLevel(Scenes.Level);
+        Application.RunFrames(10);
+
+        Assert.Equal(new[] { "Main_Menu", Scenes.Level, "Main_Logic_Scene", "UI_Scene" }, LoadedScenes());
+        Assert.Single(Object.FindObjectsOfType<Bird>());
+        Assert.Equal(1f, MenuNode("LoadingScreen", 1).GetComponent<CanvasGroup>().alpha);
+
+        Press("Option");
+        Assert.Equal(0f, Time.timeScale);
+        Options.ReloadGame();
+        Application.RunFrame();
+        Assert.Equal(new[] { "Main_Menu" }, LoadedScenes());
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(GameManager.Instance == null);
+
+        LoadingManager.Instance.LoadLevel(Scenes.Level);
+        Application.RunFrames(10);
+        Assert.Equal(4, LoadedScenes().Length);
+        Assert.NotNull(Player);
+        Press("Option");
+        Assert.True(Options.IsOpen);
+        Run(1f);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void TheFirstMissionDoneShowsContinueAndDeleteUntilTheSaveIsDeleted()
+    {
+        SceneManager.LoadScene("Main_Menu");
+        Application.RunFrame();
+        Assert.False(MenuNode("Menu", 0).activeSelf);
+        Assert.False(MenuNode("LoadingScreen", 0).activeSelf);
+        Assert.Equal("Start game", StartText);
+
+        LoadingManager.Instance.LoadLevel(Scenes.Level);
+        Application.RunFrames(10);
+        Manager.MissionSystem.StartMission("Get out of the nest");
+        Options.SucceedCurrentMission();
+        Assert.Equal(Mission.Status.SUCCEEDED, Manager.MissionSystem.CurrentMission.CurrentStatus);
+        Assert.Equal(10, Player.CurrentMoney);
+        Options.ReloadGame();
+        Application.RunFrame();
+
+        Assert.True(MenuNode("Menu", 0).activeSelf);
+        GameObject deleteButton = MenuNode("LoadingScreen", 0);
+        Assert.True(deleteButton.activeSelf);
+        Assert.Equal("Continue", StartText);
+
+        LoadingManager.Instance.DeleteSaveData();
+        Assert.False(PlayerPrefs.HasKey("Get out of the nest"));
+        Assert.False(deleteButton.activeSelf);
+        Assert.Equal("Start game", StartText);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void TheOptionButtonOpensTheOptionMenuWithCheatsLockedUntilTheCreditsUnlockThem()
+    {
+        Start();
+        Button[] cheats = (Button[])Options.Get("m_cheatsButton");
+        Text[] cheatTexts = (Text[])Options.Get("m_cheatsText");
+        Text[] names = (Text[])Options.Get("m_optionsName");
+        Assert.Equal(Manager.Options.Select(o => o.Name), names.Select(n => n.text));
+        Assert.False(Options.IsOpen);
+        Assert.False(Object.FindObjectOfType<AccessoryMenu>().IsOpen);
+        Assert.False(GameObject.Find("RadioStations").transform.GetChild(0).gameObject.activeSelf);
+        Assert.All(cheats, b => Assert.False(b.interactable));
+        Assert.All(cheatTexts, t => Assert.Equal("Read the credits to unlock me!", t.text));
+
+        Press("Option");
+        Assert.True(Options.IsOpen);
+        Assert.Equal(0f, Time.timeScale);
+        Press("Option");
+        Assert.False(Options.IsOpen);
+        Assert.Equal(1f, Time.timeScale);
+
+        LoadingManager.Instance.UnlockCheats();
+        SceneManager.RegisterScene("Main_Logic_Scene", () => Scenes.BuildMainLogic().Options[2].State = true);
+        Restart();
+        Toggle[] toggles = (Toggle[])Options.Get("m_optionsToggle");
+        Assert.Equal(Manager.Options.Select(o => o.State), toggles.Select(t => t.isOn));
+        cheats = (Button[])Options.Get("m_cheatsButton");
+        cheatTexts = (Text[])Options.Get("m_cheatsText");
+        Assert.All(cheats, b => Assert.True(b.interactable));
+        Assert.All(cheatTexts, t => Assert.Equal("Give money", t.text));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void TheOptionsAndCheatsChangeTheGame()
+    {
+        Start();
+        Options.ToggleInvertedControls(true);
+        Options.ToggleDebugText(true);
+        Options.ToggleUnlimitedPoo(true);
+        Options.ToggleDisplaySpeed(true);
+        Assert.True(Manager.InputManager.InvertedVerticalAxis);
+        Assert.True(new[] { "debug text", "infinite poo", "display speed" }.All(Manager.GetOption));
+
+        Options.ToggleFlyingCars(true);
+        Application.RunFrame();
+        Vehicle[] cars = Object.FindObjectsOfType<Vehicle>();
+        Assert.Equal(2, cars.Length);
+        Assert.All(cars, c => Assert.Equal(50f, c.transform.position.y, 2));
+        Assert.True(Manager.GetOption("Flying cars"));
+        Options.ToggleFlyingCars(false);
+        Application.RunFrame();
+        Assert.All(cars, c => Assert.Equal(0f, c.transform.position.y, 2));
+
+        Assert.False(Manager.GetOption("Nope"));
+        Manager.SetOption("nope", true);
+        Assert.Equal(new[] { "The option: Nope is not in the option list", "The option: Nope is not in the option list" }, Errors);
+        Assert.Equal(5, Manager.Options.Count);
+        Errors.Clear();
+
+        Options.GiveMoney();
+        Assert.Equal(100, Player.CurrentMoney);
+        Options.UnlockAllAccessories();
+        Assert.True(Assets.HatAccessory.IsUnlocked);
+
+        Options.AbandonCurrentMission();
+        Manager.MissionSystem.StartMission("Get out of the nest");
+        Options.AbandonCurrentMission();
+        Assert.Equal(Mission.Status.FAILED, Manager.MissionSystem.CurrentMission.CurrentStatus);
+        Assert.False(PlayerPrefs.HasKey("Get out of the nest"));
+
+        var calls = new List<string>();
+        Application.quitting += () => calls.Add("quit");
+        Application.logMessageReceived += (text, stack, type) => calls.Add(text);
+        Options.Quit();
+        LoadingManager.Instance.Quit();
+        LoadingManager.Instance.OpenWebPage("https://example.com");
+        Assert.Equal(2, calls.Count(c => c == "quit"));
+        Assert.Contains("Application.OpenURL https://example.com", calls);
+        Assert.Empty(Errors);
+    }
+
+    StartScreen PlaceStartScreen(out CanvasGroup[] canvases, out SpriteRenderer[] hearts, out AudioSource ambient, out AudioSource music, out GameObject birdAI)
+    {
+        GameObject go = Place("StartScreen", Vector3.zero);
+        go.SetActive(false);
+        canvases = Enumerable.Range(0, 7).Select(i => Scenes.Node("Canvas" + i, go.transform).AddComponent<CanvasGroup>()).ToArray();
+        canvases[2].gameObject.AddComponent<CanvasAlphaBlink>();
+        hearts = Enumerable.Range(0, 2).Select(i => Scenes.Node("Heart" + i, go.transform).AddComponent<SpriteRenderer>()).ToArray();
+        foreach (SpriteRenderer heart in hearts)
+        {
+            heart.color = new Color(1, 1, 1, 0);
+        }
+        canvases[3].alpha = canvases[6].alpha = 0;
+        ambient = Scenes.Node("Ambient", go.transform).AddComponent<AudioSource>();
+        music = Scenes.Node("Music", go.transform).AddComponent<AudioSource>();
+        ambient.volume = 1f;
+        music.volume = 0f;
+        birdAI = Place("BirdAI", new Vector3(0, 0, 3));
+        birdAI.transform.rotation = Quaternion.Euler(0, 90, 0);
+        var screen = go.AddComponent<StartScreen>().Set("m_canvasGroup", canvases).Set("m_hearts", hearts)
+            .Set("m_ambiantNoiseAudioSource", ambient).Set("m_backgroundAudioSource", music)
+            .Set("m_birdPlayer", Player).Set("m_birdAI", birdAI);
+        go.SetActive(true);
+        return screen;
+    }
+
+    [Fact]
+    public void ACutSceneTurnsInputOffThenOnAndEndsTheStartScreen()
+    {
+        Start();
+        PlaceStartScreen(out CanvasGroup[] canvases, out SpriteRenderer[] hearts, out AudioSource ambient, out AudioSource music, out GameObject birdAI);
+        var blink = canvases[2].GetComponent<CanvasAlphaBlink>();
+        Run(0.3f);
+        float alpha = canvases[2].alpha;
+        Run(0.2f);
+        Assert.NotEqual(alpha, canvases[2].alpha);
+
+        Press("Submit");
+        Assert.False(blink.enabled);
+        Run(2.1f);
+        Assert.Equal(new[] { 0f, 0f, 0f }, canvases.Take(3).Select(c => c.alpha));
+
+        var cutScenes = new List<string>();
+        UnibusEvent.Unibus.Subscribe<string>("CutScene", n => cutScenes.Add(n));
+        Manager.CutSceneManager.StartNextCutScene();
+        Assert.False(Manager.InputManager.PlayerInputEnable);
+        Run(2.1f);
+        Assert.Equal(0f, ambient.volume);
+        Assert.True(music.volume > 0f && music.volume < 0.25f);
+        Assert.Empty(cutScenes);
+
+        Run(1f);
+        Assert.True(Manager.InputManager.PlayerInputEnable);
+        Assert.Equal(new[] { "Intro" }, cutScenes);
+        Assert.True(Vector3.Angle(Player.transform.forward, -birdAI.transform.forward) < 1f);
+        Run(9.5f);
+        Assert.Equal(new[] { 1f, 1f }, hearts.Select(h => h.color.a));
+        Assert.Equal(1f, canvases[6].alpha);
+        Assert.Equal(0.25f, music.volume, 3);
+
+        Manager.CutSceneManager.StartNextCutScene();
+        Manager.CutSceneManager.StartCutScene(5);
+        Assert.True(Manager.InputManager.PlayerInputEnable);
+        Manager.CutSceneManager.StartCutScene("Intro");
+        Assert.False(Manager.InputManager.PlayerInputEnable);
+        Assert.Empty(Errors);
+    }
+}
