@@ -292,7 +292,7 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             var found = new List<T>();
-            foreach (GameObject gameObject in GameObject.s_all.ToList())
+            foreach (GameObject gameObject in GameObject.s_all)
             {
                 if (!gameObject.IsLive)
                 {
