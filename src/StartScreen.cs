@@ -23,6 +23,7 @@ public class StartScreen : MonoBehaviour
 		if(Input.anyKeyDown && !m_inputPressed)
 		{
 			m_inputPressed = true;
+			GameManager.Instance.CutSceneManager.StartNextCutScene();
 			StartCoroutine(this.Fade(m_canvasGroup[0], 0, 2, 0));
 			StartCoroutine(this.Fade(m_canvasGroup[1], 0, 2, 0));
 			StartCoroutine(this.Fade(m_canvasGroup[2], 0, 2, 0));
@@ -65,6 +66,9 @@ public class StartScreen : MonoBehaviour
 
 	private void EndCutScene(string name)
 	{
+		// The player is spawned at run time, so it is taken from the GameManager when none is set.
+		if (m_birdPlayer == null)
+			m_birdPlayer = GameManager.Instance.Player;
 		// Turns the player to face opposite the AI bird's forward direction.
 		m_birdPlayer.RotationMovement.AlignForwardToVector(m_birdAI.transform.forward * -1);
 		// The hearts appear one second apart, and group 6 shows last after 7 seconds.

@@ -21,7 +21,7 @@ public class EatingTests : Game
     [Fact]
     public void FoodInTheTriggerIsEatenUntilTheStomachIsFull()
     {
-        Start();
+        Start(false);
         int full = 0;
         UnibusEvent.Unibus.Subscribe("FullStomach", () => full++);
         var unlocked = new List<string>();
@@ -77,7 +77,7 @@ public class EatingTests : Game
     [Fact]
     public void NothingFiresWithAnEmptyStomach()
     {
-        Start();
+        Start(false);
         HoldPoo(0.5f);
         Assert.Empty(Decals());
         Assert.Equal(0f, Player.FoodEaten);
@@ -87,7 +87,7 @@ public class EatingTests : Game
     [Fact]
     public void LandingEmptyRefillsAfterTheDelay()
     {
-        Start();
+        Start(false);
         Run(0.9f);
         Assert.Equal(0f, Player.FoodEaten);
         Run(1.1f);

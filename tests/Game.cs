@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -44,13 +45,19 @@ public abstract class Game : IDisposable
     protected static GameManager Manager => GameManager.Instance;
     protected static Bird Player => GameManager.Instance.Player;
 
-    /// <summary>From Main_Menu, presses start (LoadingManager.LoadLevel) and runs until the scenes are loaded.</summary>
-    protected void Start()
+    /// <summary>From Main_Menu, presses start (LoadingManager.LoadLevel), runs until the scenes are loaded, then plays the intro
+    /// that the first key starts, until input comes back.</summary>
+    protected void Start(bool intro = true)
     {
         SceneManager.LoadScene("Main_Menu");
         Application.RunFrame();
         LoadingManager.Instance.LoadLevel(Scenes.Level);
         Application.RunFrames(10);
+        if (intro)
+        {
+            Press("Submit");
+            Run(3f);
+        }
     }
 
     /// <summary>Ends this run and starts the game again on the same save, as a new launch would.</summary>
@@ -70,6 +77,17 @@ public abstract class Game : IDisposable
         Application.RunFrame();
         Input.SetButton(button, false);
         Application.RunFrame();
+    }
+
+    /// <summary>An object of the loaded scenes by name, active or not.</summary>
+    protected static GameObject Node(string name) => Enumerable.Range(0, SceneManager.sceneCount).SelectMany(i => SceneManager.GetSceneAt(i).GetRootGameObjects())
+        .SelectMany(r => r.GetComponentsInChildren<Transform>(true)).First(t => t.name == name).gameObject;
+
+    /// <summary>Puts an object on the ground at x, z and lets a few frames run.</summary>
+    protected static void Move(Interactible target, float x, float z)
+    {
+        target.transform.position = target.Rigidbody.position = new Vector3(x, 0.15f, z);
+        Run(0.3f);
     }
 
     /// <summary>A new object in the level, placed at a position.</summary>

@@ -20,27 +20,13 @@ public class ItemTests : Game
     int Told(string tag) => m_told.Count(t => t == tag);
     int Shots => m_sounds.Count(s => s.ClipName == "Gun");
 
-    // A carriable item in the bird's reach, built inactive so that its Awake sees its fields.
-    static T Item<T>(System.Action<GameObject, T> fields, float x = 0) where T : Interactible
+    /// <summary>The level's item of that name, with the bird in front of it.</summary>
+    static T Reach<T>(string name) where T : Component
     {
-        GameObject go = Place(typeof(T).Name, new Vector3(x, 0.1f, 0.8f), "Interaction");
-        go.SetActive(false);
-        Scenes.Box<BoxCollider>(go, Vector3.one * 0.2f);
-        var item = go.AddComponent<T>().Set("m_info", Scenes.Info(Category.ENVIRONMENT, typeof(T).Name)).Set("m_isTransportable", true)
-            .Set("m_activationType", ActivationType.ON_INPUT).Set("m_rigidBody", go.AddComponent<Rigidbody>()).Set("m_collider", go);
-        fields(go, item);
-        go.SetActive(true);
-        item.OnStart();
-        return item;
+        GameObject item = GameObject.Find(name);
+        Move(Player, item.transform.position.x, 0.2f);
+        return item.GetComponent<T>();
     }
-
-    static BoomBox Boombox(bool on = false, float x = 0) => Item<BoomBox>((go, b) =>
-    {
-        GameObject volume = Scenes.Node("Volume", go.transform);
-        Scenes.Box<SphereCollider>(volume, Vector3.one * 3, true);
-        b.Set("m_audioSource", go.AddComponent<AudioSource>()).Set("m_volumeTrigger", volume)
-            .Set("m_particleSystem", Scenes.Node("Particles", go.transform)).Set("m_isOn", on);
-    }, x);
 
     static void Use(float seconds)
     {
@@ -56,9 +42,9 @@ public class ItemTests : Game
     public void GunIsPickedUpFiresPooledBulletsForItsTimeLimitAndIsDropped()
     {
         Start();
-        Gun gun = Object.Instantiate(Assets.Gun.GetComponent<Gun>(), new Vector3(0, 0.1f, 0.8f), Quaternion.identity);
+        Gun gun = Reach<Gun>("Gun");
         gun.GetComponent<ProjectileSpawner>().Set("m_cameraShake", true).Set("m_cameraShakeData", new CameraShakeData(0.02f, 20f, 0.5f));
-        gun.Set("m_offset", new Vector3(0, 0.05f, 0.1f)).OnStart();
+        gun.Set("m_offset", new Vector3(0, 0.05f, 0.1f));
         gun.ToggleHighlight(true);
         Run(0.2f);
         Assert.NotEmpty(gun.GetComponentsInChildren<VFX>());
@@ -67,7 +53,7 @@ public class ItemTests : Game
         Assert.Same(gun, Player.CarriedObject);
         Assert.Same(Player, gun.Owner);
         Assert.Same(Player.AttachPoint, gun.transform.parent);
-        Assert.Equal(new Vector3(0, 0.05f, 0.1f), gun.transform.localPosition);
+        Assert.True(Vector3.Distance(new Vector3(0, 0.05f, 0.1f), gun.transform.localPosition) < 1e-4f);
         Assert.False(gun.Rigidbody.useGravity || gun.Collider.activeSelf);
         Assert.Empty(gun.GetComponentsInChildren<VFX>());
         Assert.True(Player.View.Animator.GetBool("PickUp"));
@@ -126,17 +112,8 @@ public class ItemTests : Game
     public void CigaretteShrinksWhileSmokedStartsItsEffectAndIsSolvedAtTheEnd()
     {
         Start();
-        Transform part = null, tip = null;
-        Cigarette cigarette = Item<Cigarette>((go, c) =>
-        {
-            part = Scenes.Node("Smokable", go.transform, new Vector3(0, 0, 0.05f)).transform;
-            tip = Scenes.Node("Tip", go.transform, new Vector3(0, 0, 0.1f)).transform;
-            var effect = go.AddComponent<PostProcessEffect>()
-                .Set("m_effects", new[] { new PostProcessEffect.PPEffectData { Effect = PostProcessEffectName.BLOOM, Value = 10 } });
-            c.Set("m_smokablePart", part).Set("m_tip", tip).Set("m_tipMesh", tip.gameObject.AddComponent<MeshRenderer>())
-                .Set("m_particleSystem", go.AddComponent<ParticleSystem>()).Set("m_scaleZAxis", true).Set("m_limitZScale", 0.1f)
-                .Set("m_lifetime", 1f).Set("m_postProcess", effect);
-        });
+        Cigarette cigarette = Reach<Cigarette>("Cigarette");
+        Transform part = (Transform)cigarette.Get("m_smokablePart"), tip = (Transform)cigarette.Get("m_tip");
         Material tipMaterial = tip.GetComponent<MeshRenderer>().material;
         Bloom bloom = Assets.Profile.settings.OfType<Bloom>().Single();
         Press("Interact");
@@ -170,8 +147,7 @@ public class ItemTests : Game
     public void MusicalInstrumentPlaysAWaveringPitchWhileUsed()
     {
         Start();
-        AudioSource audio = null;
-        Item<MusicalInstrument>((go, m) => m.Set("m_audioSource", audio = go.AddComponent<AudioSource>()));
+        AudioSource audio = Reach<AudioSource>("Flute");
         Press("Interact");
         Input.SetAxis("Poo", 1);
         var pitches = Enumerable.Range(0, 60).Select(i => { Application.RunFrame(); return audio.pitch; }).ToList();
@@ -187,7 +163,7 @@ public class ItemTests : Game
     {
         Start();
         Run(1f);
-        BoomBox box = Boombox();
+        BoomBox box = Reach<BoomBox>("BoomBox");
         var audio = box.GetComponent<AudioSource>();
         Press("Interact");
         Assert.True(audio.isPlaying && audio.clip == Channel(0).CurrentClip);
@@ -223,7 +199,9 @@ public class ItemTests : Game
     public void RadioClipEndPlaysTheNextClipOnEveryBoomboxThatIsOn()
     {
         Start();
-        AudioSource on = Boombox(true, 5).GetComponent<AudioSource>(), off = Boombox(false, -5).GetComponent<AudioSource>();
+        BoomBox level = Node("BoomBox").GetComponent<BoomBox>(), copy = Object.Instantiate(level, new Vector3(-5, 0.1f, 1), Quaternion.identity);
+        copy.Set("m_isOn", true).OnStart();
+        AudioSource on = copy.GetComponent<AudioSource>(), off = level.GetComponent<AudioSource>();
         Assert.Same(Assets.Song, on.clip);
         Channel(0).Set("m_timer", 29.9f);
         Run(0.2f);
@@ -240,7 +218,15 @@ public class ItemTests : Game
     public void AcornCracksOnceOnAHardHitOrAnyHitFromAMovingObject()
     {
         Start();
-        Acorn acorn = Object.FindObjectOfType<Acorn>();
+        Acorn acorn = Node("Acorn").GetComponent<Acorn>();
+        // Carried, its collider is off, so it does not push the bird that stands under it.
+        Move(Player, -3, 1.4f);
+        Press("Interact");
+        Vector3 standing = Player.Position;
+        Run(0.5f);
+        Assert.True(Vector3.Distance(standing, Player.Position) < 0.05f);
+        Press("Interact");
+        Move(acorn, -3, 2);
         Acorn other = Object.Instantiate(acorn, new Vector3(5, 1.15f, 5), Quaternion.identity);
         Scenes.Box<BoxCollider>(Place("CarRoof", new Vector3(5, 0.5f, 5), "Vehicle"), Vector3.one);
         acorn.transform.position += Vector3.up * 0.05f;

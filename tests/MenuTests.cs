@@ -159,65 +159,41 @@ public class MenuTests : Game
         Assert.Empty(Errors);
     }
 
-    StartScreen PlaceStartScreen(out CanvasGroup[] canvases, out SpriteRenderer[] hearts, out AudioSource ambient, out AudioSource music, out GameObject birdAI)
-    {
-        GameObject go = Place("StartScreen", Vector3.zero);
-        go.SetActive(false);
-        canvases = Enumerable.Range(0, 7).Select(i => Scenes.Node("Canvas" + i, go.transform).AddComponent<CanvasGroup>()).ToArray();
-        canvases[2].gameObject.AddComponent<CanvasAlphaBlink>();
-        hearts = Enumerable.Range(0, 2).Select(i => Scenes.Node("Heart" + i, go.transform).AddComponent<SpriteRenderer>()).ToArray();
-        foreach (SpriteRenderer heart in hearts)
-        {
-            heart.color = new Color(1, 1, 1, 0);
-        }
-        canvases[3].alpha = canvases[6].alpha = 0;
-        ambient = Scenes.Node("Ambient", go.transform).AddComponent<AudioSource>();
-        music = Scenes.Node("Music", go.transform).AddComponent<AudioSource>();
-        ambient.volume = 1f;
-        music.volume = 0f;
-        birdAI = Place("BirdAI", new Vector3(0, 0, 3));
-        birdAI.transform.rotation = Quaternion.Euler(0, 90, 0);
-        var screen = go.AddComponent<StartScreen>().Set("m_canvasGroup", canvases).Set("m_hearts", hearts)
-            .Set("m_ambiantNoiseAudioSource", ambient).Set("m_backgroundAudioSource", music)
-            .Set("m_birdPlayer", Player).Set("m_birdAI", birdAI);
-        go.SetActive(true);
-        return screen;
-    }
-
     [Fact]
-    public void ACutSceneTurnsInputOffThenOnAndEndsTheStartScreen()
+    public void TheFirstKeyFadesTheTitleAndStartsTheIntroThenInputComesBackAndTheHeartsShow()
     {
-        Start();
-        PlaceStartScreen(out CanvasGroup[] canvases, out SpriteRenderer[] hearts, out AudioSource ambient, out AudioSource music, out GameObject birdAI);
+        Start(false);
+        var screen = Object.FindObjectOfType<StartScreen>();
+        var canvases = (CanvasGroup[])screen.Get("m_canvasGroup");
+        var music = (AudioSource)screen.Get("m_backgroundAudioSource");
         var blink = canvases[2].GetComponent<CanvasAlphaBlink>();
-        Run(0.3f);
         float alpha = canvases[2].alpha;
         Run(0.2f);
         Assert.NotEqual(alpha, canvases[2].alpha);
+        var cutScenes = new List<string>();
+        UnibusEvent.Unibus.Subscribe<string>("CutScene", n => cutScenes.Add(n));
 
         Press("Submit");
         Assert.False(blink.enabled);
+        Assert.False(Manager.InputManager.PlayerInputEnable);
+        Player.transform.rotation = Quaternion.Euler(0, 90, 0);
         Run(2.1f);
         Assert.Equal(new[] { 0f, 0f, 0f }, canvases.Take(3).Select(c => c.alpha));
-
-        var cutScenes = new List<string>();
-        UnibusEvent.Unibus.Subscribe<string>("CutScene", n => cutScenes.Add(n));
-        Manager.CutSceneManager.StartNextCutScene();
-        Assert.False(Manager.InputManager.PlayerInputEnable);
-        Run(2.1f);
-        Assert.Equal(0f, ambient.volume);
+        Assert.Equal(0f, ((AudioSource)screen.Get("m_ambiantNoiseAudioSource")).volume);
         Assert.True(music.volume > 0f && music.volume < 0.25f);
         Assert.Empty(cutScenes);
 
         Run(1f);
         Assert.True(Manager.InputManager.PlayerInputEnable);
         Assert.Equal(new[] { "Intro" }, cutScenes);
-        Assert.True(Vector3.Angle(Player.transform.forward, -birdAI.transform.forward) < 1f);
+        Assert.True(Vector3.Angle(Player.transform.forward, -GameObject.Find("BirdAI").transform.forward) < 1f);
         Run(9.5f);
-        Assert.Equal(new[] { 1f, 1f }, hearts.Select(h => h.color.a));
+        Assert.Equal(new[] { 1f, 1f }, ((SpriteRenderer[])screen.Get("m_hearts")).Select(h => h.color.a));
         Assert.Equal(1f, canvases[6].alpha);
         Assert.Equal(0.25f, music.volume, 3);
 
+        Press("Submit");
+        Assert.True(Manager.InputManager.PlayerInputEnable);
         Manager.CutSceneManager.StartNextCutScene();
         Manager.CutSceneManager.StartCutScene(5);
         Assert.True(Manager.InputManager.PlayerInputEnable);

@@ -7,26 +7,13 @@ using Xunit;
 
 public class ShopTests : Game
 {
-    static PurchasableItem PlaceShop(bool saved)
+    /// <summary>The level's gun stand, opened by its mission's reward (10 coins), with the bird in front of it.</summary>
+    static PurchasableItem OpenGunShop()
     {
-        GameObject go = Place("GunShop", Player.Position + new Vector3(0, 0, 0.6f), "Interaction");
-        go.SetActive(false);
-        Scenes.Box<BoxCollider>(go, Vector3.one * 0.3f, true);
-        var prices = ScriptableObject.CreateInstance<PriceList>().Set("m_priceData", new[]
-        {
-            new PriceList.PriceData { Category = Category.ENVIRONMENT, SubCategory = "Gun", Price = 10 },
-        });
-        var item = go.AddComponent<PurchasableItem>().Set("m_prefab", Assets.Gun.GetComponent<Gun>()).Set("m_priceList", prices)
-            .Set("m_text", Scenes.Node("Price", go.transform).AddComponent<TextMesh>())
-            .Set("m_moneySprite", Scenes.Node("Coin", go.transform).AddComponent<SpriteRenderer>())
-            .Set("m_purchaseSoundPack", Assets.Shop).Set("m_activationType", ActivationType.ON_INPUT).Set("m_collider", go);
-        go.SetActive(true);
-        if (saved)
-        {
-            Manager.SavingManager.Save(item);
-        }
-        item.OnStart();
-        return item;
+        Manager.MissionSystem.StartMission("Get out of the nest");
+        Manager.MissionSystem.SucceedCurrentMission();
+        Move(Player, -4, -4.6f);
+        return Node("GunShop").GetComponent<PurchasableItem>();
     }
 
     static List<string> ShopSounds()
@@ -40,14 +27,14 @@ public class ShopTests : Game
     public void TheBirdBuysAPooledItemOnlyWithEnoughMoney()
     {
         Start();
-        PurchasableItem shop = PlaceShop(true);
+        PurchasableItem shop = OpenGunShop();
         var text = (TextMesh)shop.Get("m_text");
         var sprite = (SpriteRenderer)shop.Get("m_moneySprite");
         List<string> sounds = ShopSounds();
         Assert.Equal("10", text.text);
         Run(0.2f);
 
-        Player.AffectMoney(9);
+        Player.AffectMoney(-1);
         Press("Interact");
         Assert.Equal(new[] { "Failed" }, sounds);
         Assert.Equal(Color.red, text.color);
@@ -76,16 +63,11 @@ public class ShopTests : Game
     public void AShopItemIsPresentOnlyOnceAMissionSavesIt()
     {
         Start();
-        PurchasableItem shop = PlaceShop(false);
-        Assert.False(shop.gameObject.activeSelf);
-
-        Mission mission = Manager.MissionSystem.GetComponentInChildren<Mission>().Set("m_gameObjectsToEnable", new[] { shop.gameObject });
-        Manager.MissionSystem.StartMission(mission.Name);
-        Manager.MissionSystem.SucceedCurrentMission();
-        Assert.True(shop.gameObject.activeSelf);
+        Assert.False(Node("GunShop").activeSelf);
+        Assert.True(OpenGunShop().gameObject.activeSelf);
 
         Restart();
-        Assert.True(PlaceShop(false).gameObject.activeSelf);
+        Assert.True(Node("GunShop").activeSelf);
         Assert.Empty(Errors);
     }
 

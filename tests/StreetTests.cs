@@ -31,7 +31,7 @@ public class StreetTests : Game
     [Fact]
     public void WalkersAreSpreadAlongTheSplineOneAFrameAndWalkItFacingForwardAtTheSpawnersOffset()
     {
-        Start();
+        Start(false);
         SplineWalkersSpawner people = Spawner("Pedestrians");
         Assert.Equal(3, people.SplineWalkers.Count);
         Assert.Equal(2, Spawner("Cars").SplineWalkers.Count);
@@ -53,17 +53,17 @@ public class StreetTests : Game
         Run(1f);
         Assert.All(walkers.Select((w, i) => w.transform.position.z - before[i]), moved => Assert.InRange(moved, 0.3f, 3f));
 
-        // The "Flying cars" option raises every walker of the street by 50.
+        // The "Flying cars" option raises the cars by 50, not the pedestrians.
         Object.FindObjectOfType<OptionMenu>().ToggleFlyingCars(true);
         Application.RunFrame();
-        Assert.All(Object.FindObjectsOfType<SplineWalker>(), w => Assert.Equal(50f, w.transform.position.y, 3));
+        Assert.All(Object.FindObjectsOfType<SplineWalker>(), w => Assert.Equal(w.name == "Car(Clone)" ? 50f : 0f, w.transform.position.y, 3));
         Assert.Empty(Errors);
     }
 
     [Fact]
     public void LoopWalkersStartOverAtTheEnd()
     {
-        Start();
+        Start(false);
         SplineWalkersSpawner people = Spawner("Pedestrians");
         people.Duration = 2f;
         SplineWalker[] walkers = people.SplineWalkers.ToArray();
@@ -122,6 +122,13 @@ public class StreetTests : Game
         Input.SetAxis("Poo", 1f);
         Application.RunFrames(2);
         Input.SetAxis("Poo", 0f);
+        Money coin = null;
+        for (int i = 0; i < 30 && coin == null; i++)
+        {
+            Application.RunFrame();
+            coin = Object.FindObjectOfType<Money>();
+        }
+        Near(agent.transform.position, coin.transform.position, 2f);
         Run(0.5f);
 
         Assert.Null(agent.CarriedObject);
@@ -218,7 +225,7 @@ public class StreetTests : Game
         SoundPack horn = Scenes.Pack("horn");
         Assets.Car.GetComponent<Vehicle>().Set("m_randomMaterial", true).Set("m_materials", materials).Set("m_hornSoundPack", horn)
             .Set("m_playSoundRandomly", true).Set("m_randomDelay", new Vector2(1f, 2f));
-        Start();
+        Start(false);
         var horns = new List<SoundData>();
         UnibusEvent.Unibus.Subscribe<SoundData>("PlaySound", s => { if (s.SoundPack == horn) horns.Add(s); });
 

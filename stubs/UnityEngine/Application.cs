@@ -175,6 +175,7 @@ namespace UnityEngine
             Time.unscaledTime += Time.unscaledDeltaTime;
             Time.frameCount++;
             Input.BeginFrame();
+            SceneManager.ProcessAsync();
             RunStarts();
             s_fixedAccumulator += Time.s_deltaTime;
             while (s_fixedAccumulator >= Time.fixedDeltaTime - 1e-6f)
@@ -190,7 +191,6 @@ namespace UnityEngine
             }
             Send("Update");
             RunInvokes();
-            SceneManager.ProcessAsync();
             ResumeRoutines(IsReady);
             Send("LateUpdate");
             ResumeRoutines(c => c.wait is WaitForEndOfFrame);
