@@ -110,6 +110,20 @@ public class FlyingTests : Game
     }
 
     [Fact]
+    public void LettingGoAfterWalkingLeavesTheBirdStandingStill()
+    {
+        Start();
+        Input.SetAxis("Horizontal", 1);
+        Run(0.5f);
+        Input.SetAxis("Horizontal", 0);
+        Run(1f);
+        Vector3 stop = Player.Position;
+        Run(1f);
+        Assert.True(Player.IsOnGround);
+        Assert.Equal(stop, Player.Position);
+    }
+
+    [Fact]
     public void LandingOnAMovingObjectRidesItUntilTheNextTakeOff()
     {
         Start();
@@ -158,6 +172,25 @@ public class FlyingTests : Game
         Run(0.5f);
         Assert.False(Player.LiftForce.HitEnvironment);
         Assert.Equal(rest, camera.localPosition);
+    }
+
+    [Fact]
+    public void AStepThatEndsWhollyInsideAWallPushesTheBirdBackInFrontOfIt()
+    {
+        Start();
+        Cruise();
+        Input.SetAxis("Horizontal", 1);
+        Run(0.05f);
+        Input.SetAxis("Horizontal", 0);
+        Run(0.5f);
+        // A turned bird is thinner on y than on x and z; the wall's face lies between its front now and its back after a step.
+        Bounds box = ((Collider)Player.Get("m_collisionCollider")).bounds;
+        float face = (box.max.z + box.min.z + Player.Rigidbody.velocity.z * Time.fixedDeltaTime) / 2;
+        Scenes.Box<BoxCollider>(Place("Wall", new Vector3(0, 5, face + 0.5f), "Environment"), new Vector3(20, 10, 1));
+        Run(2f);
+        Assert.True(Player.IsOnGround);
+        Assert.InRange(Player.Position.z, face - 1, face);
+        Assert.InRange(Player.Position.y, 0.1f, 0.2f);
     }
 
     [Fact]

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's physics (Rigidbody, colliders, Physics): world-aligned boxes, no friction, bounce or spin from contacts.
+// Stand-in for UnityEngine's physics (Rigidbody, colliders, Physics): world-aligned boxes, no bounce or spin from contacts.
 using System;
 using System.Collections.Generic;
 
@@ -15,6 +15,8 @@ namespace UnityEngine
 
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
 
+    public enum PhysicMaterialCombine { Average = 0, Minimum = 2 }
+
     public class PhysicMaterial : Object
     {
         public PhysicMaterial() { }
@@ -22,6 +24,7 @@ namespace UnityEngine
         public float dynamicFriction { get; set; } = 0.6f;
         public float staticFriction { get; set; } = 0.6f;
         public float bounciness { get; set; }
+        public PhysicMaterialCombine frictionCombine { get; set; }
     }
 
     public class Rigidbody : Component
@@ -325,8 +328,9 @@ namespace UnityEngine
                         float push = moveA && moveB ? depth * 0.5f : depth;
                         if (moveA) Push(ra, normal * push);
                         if (moveB) Push(rb, normal * -push);
-                        if (dynamicA) ra.velocity -= normal * MathF.Min(0f, Vector3.Dot(ra.velocity, normal));
-                        if (dynamicB) rb.velocity -= normal * MathF.Max(0f, Vector3.Dot(rb.velocity, normal));
+                        float friction = Friction(a.material, b.material);
+                        if (dynamicA) ra.velocity = Contact(ra.velocity, normal, friction);
+                        if (dynamicB) rb.velocity = Contact(rb.velocity, -normal, friction);
                     }
                     if (s_Contacts.Contains(key)) continue;
 
@@ -434,14 +438,14 @@ namespace UnityEngine
             return Raycast(origin, direction, out RaycastHit _, maxDistance, layerMask, queryTriggerInteraction);
         }
 
-        // The axis of least overlap between two boxes of this step, and that overlap (negative when apart).
+        // The axis with the shortest way out between two boxes of this step, and that length (negative when apart).
         static int Overlap(int i, int j, out float depth)
         {
             int axis = 0;
             depth = float.PositiveInfinity;
             for (int k = 0; k < 3; k++)
             {
-                float d = MathF.Min(Get(s_Max[i], k), Get(s_Max[j], k)) - MathF.Max(Get(s_Min[i], k), Get(s_Min[j], k));
+                float d = MathF.Min(Get(s_Max[i], k) - Get(s_Min[j], k), Get(s_Max[j], k) - Get(s_Min[i], k));
                 if (d < depth)
                 {
                     depth = d;
@@ -449,6 +453,23 @@ namespace UnityEngine
                 }
             }
             return axis;
+        }
+
+        // Takes away the velocity into the surface, and friction times that from the velocity along it, never past zero.
+        static Vector3 Contact(Vector3 v, Vector3 normal, float friction)
+        {
+            float into = MathF.Min(0f, Vector3.Dot(v, normal));
+            Vector3 along = v - normal * Vector3.Dot(v, normal);
+            float speed = along.magnitude;
+            return v - normal * into - (speed > 0f ? along * (MathF.Min(speed, -into * friction) / speed) : Vector3.zero);
+        }
+
+        // The mean of the two dynamic frictions (0.6 without a material), or the smaller when either material asks for it.
+        static float Friction(PhysicMaterial a, PhysicMaterial b)
+        {
+            float fa = a != null ? a.dynamicFriction : 0.6f, fb = b != null ? b.dynamicFriction : 0.6f;
+            bool minimum = (a != null && a.frictionCombine == PhysicMaterialCombine.Minimum) || (b != null && b.frictionCombine == PhysicMaterialCombine.Minimum);
+            return minimum ? MathF.Min(fa, fb) : (fa + fb) * 0.5f;
         }
 
         static void Push(Rigidbody body, Vector3 delta)
