@@ -1,11 +1,13 @@
-// Starts the game as the engine would: loads Main_Menu, presses its start button (LoadingManager.LoadLevel), then runs
-// frames. Each line of standard input is one step: seconds, then input names with values held for that time,
-// e.g. "2 Action=1 Vertical=0.5". Once a second it prints the bird's state.
+// Starts the game as the engine would: loads Main_Menu and runs frames; the game waits there until StartButton is clicked.
+// Each line of standard input is one step: "click NAME" clicks the active button or toggle of that name, else seconds,
+// then input names with values held for that time, e.g. "2 Action=1 Vertical=0.5". With no input at all it clicks
+// StartButton and runs idle. Once a second it prints the open menu and the bird's state.
 using System;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 public static class Program
 {
@@ -16,12 +18,16 @@ public static class Program
         Scenes.Register();
         SceneManager.LoadScene("Main_Menu");
         Application.RunFrame();
-        LoadingManager.Instance.LoadLevel(Scenes.Level);
-        Run(1f);
-        bool stepped = false;
+        bool read = false;
         string line;
         while ((line = Console.ReadLine()) != null)
         {
+            read = true;
+            if (line.StartsWith("click "))
+            {
+                Click(line.Substring(6).Trim());
+                continue;
+            }
             string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || !float.TryParse(words[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds))
             {
@@ -42,11 +48,25 @@ public static class Program
             }
             Run(seconds);
             Input.ResetInput();
-            stepped = true;
         }
-        if (!stepped)
+        if (!read)
         {
+            Click("StartButton");
             Run(3f);
+        }
+    }
+
+    /// <summary>Clicks the active object of that name as the event system would, and prints whether it took.</summary>
+    static void Click(string name)
+    {
+        Selectable selectable = GameObject.Find(name)?.GetComponent<Selectable>();
+        if (selectable != null && selectable.Click())
+        {
+            Console.WriteLine("clicked " + name + (selectable is Toggle toggle ? (toggle.isOn ? " (on)" : " (off)") : ""));
+        }
+        else
+        {
+            Console.WriteLine(name + " could not be clicked");
         }
     }
 
@@ -56,11 +76,13 @@ public static class Program
         for (int i = 0; i < frames; i++)
         {
             Application.RunFrame();
-            Bird bird = GameManager.Instance != null ? GameManager.Instance.Player : null;
-            if (Time.frameCount % Application.targetFrameRate == 0 && bird != null)
+            if (Time.frameCount % Application.targetFrameRate == 0)
             {
-                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "t={0:F1}s bird at {1} speed {2:F2} {3} stomach {4:F1}/{5} money {6}",
-                    Time.time, bird.Position, bird.Speed, bird.IsOnGround ? "on ground" : "in the air", bird.FoodEaten, bird.StomachCapacity, bird.CurrentMoney));
+                Bird bird = GameManager.Instance != null ? GameManager.Instance.Player : null;
+                UIMenu open = UnityEngine.Object.FindObjectsOfType<UIMenu>().FirstOrDefault(m => m.IsOpen);
+                string state = bird == null ? "" : string.Format(CultureInfo.InvariantCulture, " bird at {0} speed {1:F2} {2} stomach {3:F1}/{4} money {5}",
+                    bird.Position, bird.Speed, bird.IsOnGround ? "on ground" : "in the air", bird.FoodEaten, bird.StomachCapacity, bird.CurrentMoney);
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "t={0:F1}s menu {1}{2}", Time.time, open != null ? open.name : bird == null ? "Main_Menu" : "none", state));
             }
         }
     }

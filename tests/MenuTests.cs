@@ -16,6 +16,8 @@ public class MenuTests : Game
 
     static OptionMenu Options => Object.FindObjectOfType<OptionMenu>();
 
+    static bool Click(string name) => GameObject.Find(name).GetComponent<Selectable>().Click();
+
     [Fact]
     public void LoadLevelPressedTwiceLoadsOnceAndReloadGameGoesBackToTheMenu()
     {
@@ -48,7 +50,7 @@ public class MenuTests : Game
     }
 
     [Fact]
-    public void TheFirstMissionDoneShowsContinueAndDeleteUntilTheSaveIsDeleted()
+    public void TheFirstMissionDoneShowsContinueAndDeleteUntilTheDeleteButtonClearsTheSave()
     {
         SceneManager.LoadScene("Main_Menu");
         Application.RunFrame();
@@ -56,7 +58,7 @@ public class MenuTests : Game
         Assert.False(MenuNode("LoadingScreen", 0).activeSelf);
         Assert.Equal("Start game", StartText);
 
-        LoadingManager.Instance.LoadLevel(Scenes.Level);
+        Assert.True(Click("StartButton"));
         Application.RunFrames(10);
         Manager.MissionSystem.StartMission("Get out of the nest");
         Options.SucceedCurrentMission();
@@ -66,59 +68,88 @@ public class MenuTests : Game
         Application.RunFrame();
 
         Assert.True(MenuNode("Menu", 0).activeSelf);
-        GameObject deleteButton = MenuNode("LoadingScreen", 0);
-        Assert.True(deleteButton.activeSelf);
+        Button deleteButton = MenuNode("LoadingScreen", 0).GetComponent<Button>();
         Assert.Equal("Continue", StartText);
 
-        LoadingManager.Instance.DeleteSaveData();
+        Assert.True(deleteButton.Click());
         Assert.False(PlayerPrefs.HasKey("Get out of the nest"));
-        Assert.False(deleteButton.activeSelf);
+        Assert.False(deleteButton.Click());
         Assert.Equal("Start game", StartText);
         Assert.Empty(Errors);
     }
 
     [Fact]
-    public void TheOptionButtonOpensTheOptionMenuWithCheatsLockedUntilTheCreditsUnlockThem()
+    public void TheOptionButtonOpensTheOptionMenuWhereACheatStaysLockedUntilTheCreditsButtonIsClicked()
     {
         Start();
-        Button[] cheats = (Button[])Options.Get("m_cheatsButton");
-        Text[] cheatTexts = (Text[])Options.Get("m_cheatsText");
         Text[] names = (Text[])Options.Get("m_optionsName");
         Assert.Equal(Manager.Options.Select(o => o.Name), names.Select(n => n.text));
         Assert.False(Options.IsOpen);
         Assert.False(Object.FindObjectOfType<AccessoryMenu>().IsOpen);
         Assert.False(GameObject.Find("RadioStations").transform.GetChild(0).gameObject.activeSelf);
-        Assert.All(cheats, b => Assert.False(b.interactable));
-        Assert.All(cheatTexts, t => Assert.Equal("Read the credits to unlock me!", t.text));
+        Assert.All((Text[])Options.Get("m_cheatsText"), t => Assert.Equal("Read the credits to unlock me!", t.text));
 
         Press("Option");
         Assert.True(Options.IsOpen);
         Assert.Equal(0f, Time.timeScale);
+        Assert.False(Click("GiveMoneyButton"));
+        Assert.Equal(0, Player.CurrentMoney);
         Press("Option");
         Assert.False(Options.IsOpen);
         Assert.Equal(1f, Time.timeScale);
 
-        LoadingManager.Instance.UnlockCheats();
         SceneManager.RegisterScene("Main_Logic_Scene", () => Scenes.BuildMainLogic().Options[2].State = true);
-        Restart();
+        Press("Option");
+        Assert.True(Click("ReloadButton"));
+        Application.RunFrame();
+        Assert.True(Click("CreditsButton"));
+        Assert.True(Click("StartButton"));
+        Application.RunFrames(10);
         Toggle[] toggles = (Toggle[])Options.Get("m_optionsToggle");
         Assert.Equal(Manager.Options.Select(o => o.State), toggles.Select(t => t.isOn));
-        cheats = (Button[])Options.Get("m_cheatsButton");
-        cheatTexts = (Text[])Options.Get("m_cheatsText");
-        Assert.All(cheats, b => Assert.True(b.interactable));
-        Assert.All(cheatTexts, t => Assert.Equal("Give money", t.text));
+        Assert.Equal("Give money", ((Text[])Options.Get("m_cheatsText"))[0].text);
+        Press("Option");
+        Assert.True(Click("GiveMoneyButton"));
+        Assert.Equal(100, Player.CurrentMoney);
         Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void TheInvertedControlsToggleFlipsTheStick()
+    {
+        Start();
+        Input.SetAxis("Vertical", 1);
+        Press("Option");
+        Assert.Equal(-1f, Manager.InputManager.LeftStickVerticalAxis);
+        Assert.True(Click("InvertedControlsToggle"));
+        Press("Option");
+        Assert.Equal(1f, Manager.InputManager.LeftStickVerticalAxis);
+    }
+
+    [Fact]
+    public void TheAccessoryMenuOpensFromItsButtonEquipsAnUnlockedHatAndItsLastButtonClosesIt()
+    {
+        Start();
+        UnibusEvent.Unibus.Dispatch<Accessory>("AccessoryUnlock", Assets.HatAccessory);
+        var menu = Object.FindObjectOfType<AccessoryMenu>();
+        Press("Option");
+        Assert.True(Click("AccessoriesButton"));
+        Assert.True(menu.IsOpen);
+        Assert.False(Options.IsOpen);
+        Assert.True(Click("HatButton"));
+        Assert.Equal(1, Player.AccessorySlot.transform.childCount);
+        Assert.True(Click("CloseButton"));
+        Assert.False(menu.IsOpen);
+        Assert.Equal(1f, Time.timeScale);
     }
 
     [Fact]
     public void TheOptionsAndCheatsChangeTheGame()
     {
         Start();
-        Options.ToggleInvertedControls(true);
         Options.ToggleDebugText(true);
         Options.ToggleUnlimitedPoo(true);
         Options.ToggleDisplaySpeed(true);
-        Assert.True(Manager.InputManager.InvertedVerticalAxis);
         Assert.True(new[] { "debug text", "infinite poo", "display speed" }.All(Manager.GetOption));
 
         Options.ToggleFlyingCars(true);
@@ -137,8 +168,6 @@ public class MenuTests : Game
         Assert.Equal(5, Manager.Options.Count);
         Errors.Clear();
 
-        Options.GiveMoney();
-        Assert.Equal(100, Player.CurrentMoney);
         Options.UnlockAllAccessories();
         Assert.True(Assets.HatAccessory.IsUnlocked);
 

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.UI (Image, Text, Button, Toggle) and UnityEngine.Events: they keep their values; the host clicks a button with onClick.Invoke().
+// Stand-in for UnityEngine.UI (Image, Text, Button, Toggle) and UnityEngine.Events: they keep their values; the host
+// clicks a button or a toggle with Click(), as the event system would.
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
@@ -12,6 +13,19 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction call) => m_calls -= call;
 
         public void Invoke() => m_calls?.Invoke();
+    }
+
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public class UnityEvent<T0>
+    {
+        UnityAction<T0> m_calls;
+
+        public void AddListener(UnityAction<T0> call) => m_calls += call;
+
+        public void RemoveListener(UnityAction<T0> call) => m_calls -= call;
+
+        public void Invoke(T0 arg0) => m_calls?.Invoke(arg0);
     }
 }
 
@@ -38,6 +52,19 @@ namespace UnityEngine.UI
         public bool interactable { get; set; } = true;
 
         public void Select() { }
+
+        /// <summary>Host side: a click reaches only an active, interactable selectable, as the event system sends it; false if it did not.</summary>
+        public bool Click()
+        {
+            if (!isActiveAndEnabled || !interactable)
+            {
+                return false;
+            }
+            Press();
+            return true;
+        }
+
+        protected virtual void Press() { }
     }
 
     public class Button : Selectable
@@ -45,10 +72,31 @@ namespace UnityEngine.UI
         public class ButtonClickedEvent : Events.UnityEvent { }
 
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+
+        protected override void Press() => onClick.Invoke();
     }
 
     public class Toggle : Selectable
     {
-        public bool isOn { get; set; }
+        public class ToggleEvent : Events.UnityEvent<bool> { }
+
+        public ToggleEvent onValueChanged = new ToggleEvent();
+
+        bool m_isOn;
+
+        public bool isOn
+        {
+            get => m_isOn;
+            set
+            {
+                if (m_isOn != value)
+                {
+                    m_isOn = value;
+                    onValueChanged.Invoke(value);
+                }
+            }
+        }
+
+        protected override void Press() => isOn = !isOn;
     }
 }
