@@ -139,7 +139,7 @@ public class MissionSystem : Singleton<MissionSystem>
 
     public void SucceedCurrentMission()
     {
-        if(m_currentMission == null)
+        if(m_currentMission == null || m_currentMission.CurrentStatus != Mission.Status.STARTED)
         {
             Debug.Log("No current mission to succeed.");
             return;
@@ -150,7 +150,7 @@ public class MissionSystem : Singleton<MissionSystem>
 
     public void AbandonCurrentMission()
     {
-        if(m_currentMission == null)
+        if(m_currentMission == null || m_currentMission.CurrentStatus != Mission.Status.STARTED)
         {
             Debug.Log("No current mission to abandon.");
             return;

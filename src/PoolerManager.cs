@@ -62,9 +62,9 @@ public class PoolerManager : MonoBehaviour
         }
         
         IPoolable poolable = aPrefab.GetComponent<IPoolable>();
-        // Returns null before Init has run or for prefabs not registered, letting callers fall
-        // back to Instantiate.
-        if (m_poolers != null && m_poolers.ContainsKey(poolable))
+        // Returns null before Init has run or for prefabs not registered or without an IPoolable,
+        // letting callers fall back to Instantiate.
+        if (m_poolers != null && poolable != null && m_poolers.ContainsKey(poolable))
         {
             return m_poolers[poolable].GetItemFromPool(this);
         }

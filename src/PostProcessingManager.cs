@@ -82,6 +82,10 @@ public class PostProcessingManager : MonoBehaviour
 
     public void StartPostProcessEffect(PostProcessEffect effect, float value)
     {
+        // A new effect stops the fades still running, such as the last one's fade-out, and
+        // starts its own time.
+        StopAllCoroutines();
+        m_postProcessTimer = 0;
         for (int i = 0; i < effect.EffectsData.Length; i++)
         {
             if (effect.FadeInDuration > 0.0f)
@@ -97,8 +101,6 @@ public class PostProcessingManager : MonoBehaviour
             }
         }
 
-        // A new effect replaces the current one but the timer is not reset, so it inherits any
-        // elapsed time.
         m_currentEffect = effect;
     }
     
@@ -123,17 +125,12 @@ public class PostProcessingManager : MonoBehaviour
         switch (effect)
         {
             case PostProcessEffectName.BLOOM:
-                // StopCoroutine receives a fresh enumerator, not the running one, so an earlier
-                // lerp on the same setting keeps running alongside the new one.
-                StopCoroutine(LerpBloom(toValue, duration));
                 StartCoroutine(LerpBloom(toValue, duration));
                 break;
             case PostProcessEffectName.CHROMATIC_ABERRATION:
-                StopCoroutine(LerpChromaticAberration(toValue, duration));
                 StartCoroutine(LerpChromaticAberration(toValue, duration));
                 break;
             case PostProcessEffectName.LENS_DISTORTION:
-                StopCoroutine(LerpLensDistortion(toValue, duration));
                 StartCoroutine(LerpLensDistortion(toValue, duration));
                 break;
         }

@@ -43,7 +43,12 @@ public class Sound : MonoBehaviour, IPoolable
 
     public void Play(SoundData soundData)   
     {
-        if (!Init(soundData)) return;
+        // A request with no matching clip gives the Sound straight back.
+        if (!Init(soundData))
+        {
+            ReturnToPool();
+            return;
+        }
         m_audioSource.Play();
         // Looping sounds never return by themselves and must be ended with Stop.
         if (!soundData.SoundPack.Loop)

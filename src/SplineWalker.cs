@@ -29,6 +29,10 @@ public class SplineWalker : MonoBehaviour
 		m_progress = index * stepSize;
 		m_isPaused = false;
 		enabled = true;
+		// A walker knocked or killed into free physics comes back driven again and at rest.
+		Rigidbody body = m_interactible.Rigidbody;
+		body.velocity = body.angularVelocity = Vector3.zero;
+		body.isKinematic = true;
 		if (spawner.RandomizeScale)
 		{
 			transform.localScale = m_initialScale * Random.Range(spawner.ScaleMultiplier.x, spawner.ScaleMultiplier.y);

@@ -243,6 +243,11 @@ public class Vehicle : Interactible
         UnibusEvent.Unibus.Dispatch("PlayVFX", new VFXData(m_explosionVFXPack, m_transform.position));
         
         SpawnCoins((int)m_onExplosionCoinType);
+        // The looping smoke would otherwise go back to the pool under the vehicle and smoke again.
+        for (int i = 0; i < m_smokePoints.Length; i++)
+        {
+            UnibusEvent.Unibus.Dispatch("StopVFX", new VFXData(m_smokeVFXPack, Vector3.zero, m_vfxName, m_smokePoints[i]));
+        }
         
         if (m_splineWalker != null)
         {

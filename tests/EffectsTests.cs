@@ -71,6 +71,16 @@ public class EffectsTests : Game
     }
 
     [Fact]
+    public void ARequestThatFindsNoClipLeavesNoSoundOutOfThePool()
+    {
+        Start();
+        int playing = Object.FindObjectsOfType<Sound>().Length;
+        Unibus.Dispatch("PlaySound", new SoundData(Assets.Hurt, "Gun"));
+        Assert.Equal(playing, Object.FindObjectsOfType<Sound>().Length);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
     public void AHighlightPlaysUnderItsObjectUntilStoppedAndItsVFXIsReused()
     {
         Start();
@@ -146,6 +156,26 @@ public class EffectsTests : Game
 
         effect.Set("m_fadeInDuration", 0f).StartPostProcess(1f);
         Assert.Equal((2f, -40f), (Bloom(), Lens()));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void ANewPostProcessEffectStopsTheLastFadesAndStartsItsOwnTime()
+    {
+        Start();
+        float Bloom() => Assets.Profile.settings.OfType<Bloom>().Single().intensity.value;
+        var effect = Place("Smoke", Vector3.zero).AddComponent<PostProcessEffect>().Set("m_effects", new[]
+            { new PostProcessEffect.PPEffectData { Effect = PostProcessEffectName.BLOOM, Value = 10 } })
+            .Set("m_fadeInDuration", 1f).Set("m_duration", 3f).Set("m_fadeOutDuration", 2f);
+        effect.StartPostProcess(1f);
+        Run(3.5f);
+        effect.StartPostProcess(1f);
+        Run(1.1f);
+        Assert.Equal(10f, Bloom());
+        Run(0.9f);
+        effect.StartPostProcess(1f);
+        Run(2f);
+        Assert.Equal(10f, Bloom());
         Assert.Empty(Errors);
     }
 

@@ -173,6 +173,22 @@ public class MissionTests : Game
     }
 
     [Fact]
+    public void SucceedAndAbandonLeaveAnEndedMissionAlone()
+    {
+        Start();
+        Press("Interact");
+        Manager.MissionSystem.SucceedCurrentMission();
+        int money = Player.CurrentMoney;
+        Manager.MissionSystem.SucceedCurrentMission();
+        Manager.MissionSystem.AbandonCurrentMission();
+        Assert.Equal(money, Player.CurrentMoney);
+        Assert.Equal(Mission.Status.SUCCEEDED, Find(Nest).CurrentStatus);
+        Press("Interact");
+        Assert.Same(Find(Acorn), Manager.MissionSystem.CurrentMission);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
     public void NewStartResumesAfterTheSavedMissionAndTheGiverTakesTheDelivery()
     {
         Start();

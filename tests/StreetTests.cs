@@ -212,6 +212,46 @@ public class StreetTests : Game
     }
 
     [Fact]
+    public void WalkersThrownIntoPhysicsComeBackDrivenAtRestAndACarWithoutItsSmoke()
+    {
+        Assets.Car.GetComponent<Vehicle>().Set("m_smokePoints", new[] { Scenes.Node("Exhaust", Assets.Car.transform).transform });
+        StartStill();
+        SplineWalkersSpawner cars = Spawner("Cars"), people = Spawner("Pedestrians");
+        Vehicle car = (Vehicle)cars.SplineWalkers[1].Interactible;
+        for (int i = 0; i < 2; i++)
+        {
+            var bullet = (Projectile)Manager.PoolerManager.GetItemFromPool(Assets.Bullet);
+            bullet.Rigidbody.position = car.transform.position + new Vector3(3, 0.5f, 0);
+            bullet.Rigidbody.velocity = new Vector3(-30, 0, 0);
+            Run(0.2f);
+        }
+        Assert.NotNull(car.GetComponentInChildren<VFX>());
+        Run(1.2f);
+        Assert.False(car.gameObject.activeSelf);
+
+        cars.SpawnWalkers();
+        people.SpawnWalkers();
+        Application.RunFrames(3);
+        Assert.Contains(car.SplineWalker, cars.SplineWalkers);
+        Assert.All(cars.SplineWalkers.Concat(people.SplineWalkers), w => Assert.True(w.Interactible.Rigidbody.isKinematic
+            && w.Interactible.Rigidbody.velocity == Vector3.zero));
+        Assert.Null(car.GetComponentInChildren<VFX>());
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void ASpawnerOfPlainPropsInstantiatesThem()
+    {
+        Start();
+        GameObject prop = GameObject.CreatePrefab("Prop");
+        Scenes.Box<MeshCollider>(prop, Vector3.one, true);
+        var spawner = Place("Props", Vector3.zero).AddComponent<ObjectSpawner>().Set("m_prefabs", new[] { prop });
+        spawner.SpawnPrefabs(2);
+        Assert.Equal(2, spawner.transform.childCount);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
     public void CarsTakeARandomMaterialAndHornAfterRandomDelays()
     {
         var materials = new[] { new Material((Shader)null), new Material((Shader)null) };
