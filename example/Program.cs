@@ -11,7 +11,7 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    static readonly string[] s_buttons = { "Action", "Brake", "Interact", "Option", "CenterCam", "MoveCamToLeft", "MoveCamToRight" };
+    static readonly string[] s_buttons = { "Action", "Brake", "Interact", "Option", "Submit", "CenterCam", "MoveCamToLeft", "MoveCamToRight" };
 
     public static void Main()
     {
@@ -80,8 +80,10 @@ public static class Program
             {
                 Bird bird = GameManager.Instance != null ? GameManager.Instance.Player : null;
                 UIMenu open = UnityEngine.Object.FindObjectsOfType<UIMenu>().FirstOrDefault(m => m.IsOpen);
-                string state = bird == null ? "" : string.Format(CultureInfo.InvariantCulture, " bird at {0} speed {1:F2} {2} stomach {3:F1}/{4} money {5}",
-                    bird.Position, bird.Speed, bird.IsOnGround ? "on ground" : "in the air", bird.FoodEaten, bird.StomachCapacity, bird.CurrentMoney);
+                Mission mission = MissionSystem.Instance != null ? MissionSystem.Instance.CurrentMission : null;
+                string state = bird == null ? "" : string.Format(CultureInfo.InvariantCulture, " bird at {0} speed {1:F2} {2} stomach {3:F1}/{4} money {5} carrying {6} mission {7}",
+                    bird.Position, bird.Speed, bird.IsOnGround ? "on ground" : "in the air", bird.FoodEaten, bird.StomachCapacity, bird.CurrentMoney,
+                    bird.CarriedObject != null ? bird.CarriedObject.name : "nothing", mission != null ? mission.Name + " " + mission.CurrentStatus : "none");
                 Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "t={0:F1}s menu {1}{2}", Time.time, open != null ? open.name : bird == null ? "Main_Menu" : "none", state));
             }
         }

@@ -91,7 +91,7 @@ public class FlyingTests : Game
     [Fact]
     public void WalkingIntoAnObstacleLowerThanTheTopRayHopsOverItButNotOverATallOne()
     {
-        Start();
+        Start(false);
         GameObject wall = Place("Wall", new Vector3(0, 0.5f, 2.5f), "Environment");
         Scenes.Box<BoxCollider>(wall, new Vector3(4, 1, 3));
         Input.SetAxis("Vertical", 1);

@@ -119,14 +119,14 @@ public class MissionTests : Game
     public void SucceedAndAbandonLeaveAnEndedMissionAlone()
     {
         Start();
-        Press("Interact");
+        TalkToTheGiver();
         Manager.MissionSystem.SucceedCurrentMission();
         int money = Player.CurrentMoney;
         Manager.MissionSystem.SucceedCurrentMission();
         Manager.MissionSystem.AbandonCurrentMission();
         Assert.Equal(money, Player.CurrentMoney);
         Assert.Equal(Mission.Status.SUCCEEDED, Find(Nest).CurrentStatus);
-        Press("Interact");
+        TalkToTheGiver();
         Assert.Same(Find(Acorn), Manager.MissionSystem.CurrentMission);
         Assert.Empty(Errors);
     }

@@ -60,7 +60,15 @@ namespace UnityEngine.UI
             {
                 return false;
             }
-            Press();
+            try
+            {
+                Press();
+            }
+            catch (System.Exception exception)
+            {
+                // As the event system does, a listener's exception is logged and the click still counts.
+                Debug.LogException(exception);
+            }
             return true;
         }
 
