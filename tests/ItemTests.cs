@@ -219,9 +219,10 @@ public class ItemTests : Game
     {
         Start();
         Acorn acorn = Node("Acorn").GetComponent<Acorn>();
-        // Carried, its collider is off, so it does not push the bird that stands under it.
+        // Carried, its collider is off, so it does not push the bird, even turned where the boxes overlap.
         Move(Player, -3, 1.4f);
         Press("Interact");
+        Player.transform.rotation = Quaternion.Euler(0, 45, 0);
         Vector3 standing = Player.Position;
         Run(0.5f);
         Assert.True(Vector3.Distance(standing, Player.Position) < 0.05f);

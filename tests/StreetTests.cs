@@ -221,7 +221,6 @@ public class StreetTests : Game
     [Fact]
     public void WalkersThrownIntoPhysicsComeBackDrivenAtRestAndACarWithoutItsSmoke()
     {
-        Assets.Car.GetComponent<Vehicle>().Set("m_smokePoints", new[] { Scenes.Node("Exhaust", Assets.Car.transform).transform });
         StartStill();
         SplineWalkersSpawner cars = Spawner("Cars"), people = Spawner("Pedestrians");
         Vehicle car = (Vehicle)cars.SplineWalkers[1].Interactible;
