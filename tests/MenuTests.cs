@@ -9,10 +9,7 @@ public class MenuTests : Game
 {
     static string[] LoadedScenes() => Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name).ToArray();
 
-    // The main menu's objects by place: LoadingScreen holds DeleteSaveButton, Canvas, LoadingBar, StartText; Menu holds ContinueButton.
-    static GameObject MenuNode(string root, int child) => GameObject.Find(root).transform.GetChild(child).gameObject;
-
-    static string StartText => MenuNode("LoadingScreen", 3).GetComponent<Text>().text;
+    static string StartText => Node("StartText").GetComponent<Text>().text;
 
     static OptionMenu Options => Object.FindObjectOfType<OptionMenu>();
 
@@ -29,7 +26,7 @@ public class MenuTests : Game
 
         Assert.Equal(new[] { "Main_Menu", Scenes.Level, "Main_Logic_Scene", "UI_Scene" }, LoadedScenes());
         Assert.Single(Object.FindObjectsOfType<Bird>());
-        Assert.Equal(1f, MenuNode("LoadingScreen", 1).GetComponent<CanvasGroup>().alpha);
+        Assert.Equal(1f, Node("Canvas").GetComponent<CanvasGroup>().alpha);
 
         Press("Option");
         Assert.Equal(0f, Time.timeScale);
@@ -54,8 +51,8 @@ public class MenuTests : Game
     {
         SceneManager.LoadScene("Main_Menu");
         Application.RunFrame();
-        Assert.False(MenuNode("Menu", 0).activeSelf);
-        Assert.False(MenuNode("LoadingScreen", 0).activeSelf);
+        Assert.False(Node("ContinueButton").activeSelf);
+        Assert.False(Node("DeleteSaveButton").activeSelf);
         Assert.Equal("Start game", StartText);
 
         Assert.True(Click("StartButton"));
@@ -67,8 +64,8 @@ public class MenuTests : Game
         Options.ReloadGame();
         Application.RunFrame();
 
-        Assert.True(MenuNode("Menu", 0).activeSelf);
-        Button deleteButton = MenuNode("LoadingScreen", 0).GetComponent<Button>();
+        Assert.True(Node("ContinueButton").activeSelf);
+        Button deleteButton = Node("DeleteSaveButton").GetComponent<Button>();
         Assert.Equal("Continue", StartText);
 
         Assert.True(deleteButton.Click());

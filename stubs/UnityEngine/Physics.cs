@@ -458,8 +458,8 @@ namespace UnityEngine
         // Takes away the velocity into the surface, and friction times that from the velocity along it, never past zero.
         static Vector3 Contact(Vector3 v, Vector3 normal, float friction)
         {
-            float into = MathF.Min(0f, Vector3.Dot(v, normal));
-            Vector3 along = v - normal * Vector3.Dot(v, normal);
+            float dot = Vector3.Dot(v, normal), into = MathF.Min(0f, dot);
+            Vector3 along = v - normal * dot;
             float speed = along.magnitude;
             return v - normal * into - (speed > 0f ? along * (MathF.Min(speed, -into * friction) / speed) : Vector3.zero);
         }
