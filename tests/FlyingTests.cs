@@ -124,6 +124,16 @@ public class FlyingTests : Game
     }
 
     [Fact]
+    public void PressedAgainstTheFarmerTheBirdTurnsAwayAndWalksOff()
+    {
+        Start();
+        Walk(1.15f, 3.5f);
+        Assert.InRange(Player.Position.z, -2.7f, -2.5f);
+        Walk(1.15f, 2f);
+        Assert.True(Player.Position.z > -1.5f);
+    }
+
+    [Fact]
     public void LandingOnAMovingObjectRidesItUntilTheNextTakeOff()
     {
         Start();

@@ -83,6 +83,17 @@ public abstract class Game : IDisposable
     protected static GameObject Node(string name) => Enumerable.Range(0, SceneManager.sceneCount).SelectMany(i => SceneManager.GetSceneAt(i).GetRootGameObjects())
         .SelectMany(r => r.GetComponentsInChildren<Transform>(true)).First(t => t.name == name).gameObject;
 
+    /// <summary>Turns right on the ground with Horizontal, then walks forward with Vertical.</summary>
+    protected static void Walk(float turnSeconds, float walkSeconds)
+    {
+        Input.SetAxis("Horizontal", 1);
+        Run(turnSeconds);
+        Input.SetAxis("Horizontal", 0);
+        Input.SetAxis("Vertical", 1);
+        Run(walkSeconds);
+        Input.SetAxis("Vertical", 0);
+    }
+
     /// <summary>Puts an object on the ground at x, z and lets a few frames run.</summary>
     protected static void Move(Interactible target, float x, float z)
     {

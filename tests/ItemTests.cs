@@ -43,7 +43,6 @@ public class ItemTests : Game
     {
         Start();
         Gun gun = Reach<Gun>("Gun");
-        gun.GetComponent<ProjectileSpawner>().Set("m_cameraShake", true).Set("m_cameraShakeData", new CameraShakeData(0.02f, 20f, 0.5f));
         gun.Set("m_offset", new Vector3(0, 0.05f, 0.1f));
         gun.ToggleHighlight(true);
         Run(0.2f);
@@ -58,11 +57,8 @@ public class ItemTests : Game
         Assert.Empty(gun.GetComponentsInChildren<VFX>());
         Assert.True(Player.View.Animator.GetBool("PickUp"));
 
-        Transform camera = Manager.CameraController.MainCamera.transform;
-        Vector3 rest = camera.localPosition;
         Input.SetAxis("Poo", 1);
         Run(0.2f);
-        Assert.NotEqual(rest, camera.localPosition);
         Assert.True(Player.View.Animator.GetBool("Fire"));
         Projectile[] bullets = Object.FindObjectsOfType<Projectile>();
         Assert.NotEmpty(bullets);
@@ -93,6 +89,33 @@ public class ItemTests : Game
         Assert.True(Player.View.Animator.GetBool("Drop"));
         Assert.Same(Assets.Splash, m_sounds.Last().SoundPack);
         Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void TheGunPickedUpFacingADiagonalFiresAlongTheBirdsHeadingAndShakesTheCamera()
+    {
+        Start();
+        Walk(0.9f, 2.2f);
+        Press("Interact");
+        Assert.IsType<Gun>(Player.CarriedObject);
+        Transform camera = Manager.CameraController.MainCamera.transform;
+        Vector3 rest = camera.localPosition, heading = Player.Transform.forward;
+        Assert.InRange(heading.x, 0.5f, 0.95f);
+        Input.SetAxis("Poo", 1);
+        Run(0.2f);
+        Assert.NotEqual(rest, camera.localPosition);
+        Assert.All(Object.FindObjectsOfType<Projectile>(), b => Assert.True(Vector3.Angle(heading, b.Rigidbody.velocity) < 5f));
+    }
+
+    [Fact]
+    public void TheBirdCarryingTheBoomboxWalksADiagonalWithoutBeingPushedBack()
+    {
+        Start();
+        Reach<BoomBox>("BoomBox");
+        Press("Interact");
+        Vector3 start = Player.Position;
+        Walk(0.3f, 2f);
+        Assert.True(Player.Speed > 0.8f && Vector3.Distance(start, Player.Position) > 1.5f);
     }
 
     [Fact]

@@ -256,6 +256,8 @@ namespace UnityEngine
     public static class Physics
     {
         const float ContactOffset = 0.01f;
+        // The overlap a pushed body keeps and leaves by a velocity in the next step, as the engine moves a body out of an overlap.
+        const float LeftOverlap = 0.001f;
         static readonly int[] s_Ignored = new int[32];
         static HashSet<long> s_Contacts = new HashSet<long>();
         static Dictionary<long, Collider[]> s_Triggers = new Dictionary<long, Collider[]>();
@@ -281,8 +283,9 @@ namespace UnityEngine
         public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return (s_Ignored[layer1] & (1 << layer2)) != 0; }
 
         /// <summary>
-        /// One fixed step: moves the bodies, pushes them out of colliders, then sends trigger exits, trigger
-        /// enters and collision enters, in the order of the colliders' instance ids.
+        /// One fixed step: moves the bodies, pushes them out of colliders but for LeftOverlap and gives them the velocity
+        /// that leaves it in a step, then sends trigger exits, trigger enters and collision enters, in the order of the
+        /// colliders' instance ids.
         /// </summary>
         public static void Simulate(float step)
         {
@@ -325,12 +328,12 @@ namespace UnityEngine
                     if (depth > 0f)
                     {
                         bool moveA = dynamicA && !ra.Frozen(2, k), moveB = dynamicB && !rb.Frozen(2, k);
-                        float push = moveA && moveB ? depth * 0.5f : depth;
-                        if (moveA) Push(ra, normal * push);
-                        if (moveB) Push(rb, normal * -push);
+                        float push = moveA && moveB ? depth * 0.5f : depth, rest = MathF.Min(push, LeftOverlap);
+                        if (moveA) Push(ra, normal * (push - rest));
+                        if (moveB) Push(rb, normal * (rest - push));
                         float friction = Friction(a.material, b.material);
-                        if (dynamicA) ra.velocity = Contact(ra.velocity, normal, friction);
-                        if (dynamicB) rb.velocity = Contact(rb.velocity, -normal, friction);
+                        if (dynamicA) ra.velocity = Contact(ra.velocity, normal, moveA ? rest / step : 0f, friction);
+                        if (dynamicB) rb.velocity = Contact(rb.velocity, -normal, moveB ? rest / step : 0f, friction);
                     }
                     if (s_Contacts.Contains(key)) continue;
 
@@ -455,13 +458,14 @@ namespace UnityEngine
             return axis;
         }
 
-        // Takes away the velocity into the surface, and friction times that from the velocity along it, never past zero.
-        static Vector3 Contact(Vector3 v, Vector3 normal, float friction)
+        // Raises the velocity along the normal to at least the speed that leaves the overlap, and takes friction times that
+        // change from the velocity along the surface, never past zero.
+        static Vector3 Contact(Vector3 v, Vector3 normal, float leave, float friction)
         {
-            float dot = Vector3.Dot(v, normal), into = MathF.Min(0f, dot);
+            float dot = Vector3.Dot(v, normal), change = MathF.Max(0f, leave - dot);
             Vector3 along = v - normal * dot;
             float speed = along.magnitude;
-            return v - normal * into - (speed > 0f ? along * (MathF.Min(speed, -into * friction) / speed) : Vector3.zero);
+            return v + normal * change - (speed > 0f ? along * (MathF.Min(speed, change * friction) / speed) : Vector3.zero);
         }
 
         // The mean of the two dynamic frictions (0.6 without a material), or the smaller when either material asks for it.
