@@ -119,7 +119,9 @@ public class InteractionHandler : MonoBehaviour
 
     private void OnTriggerExit(Collider other)
     {
-        if (m_layers.Interaction.Contains(other.gameObject.layer) && m_bird.CarriedObject == null)
+        // Only the object in reach leaving clears it; other interactibles may leave around it.
+        if (m_layers.Interaction.Contains(other.gameObject.layer) && m_bird.CarriedObject == null
+            && other.gameObject.GetComponentInParent<Interactible>() == m_interactedObject)
         {
             OnInteractionLost();          
         }

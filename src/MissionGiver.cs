@@ -115,9 +115,9 @@ public class MissionGiver : Interactible
             if (mission.Name == m_missionName[1])
             {
                 // Assumes the second mission is a waypoint mission; any other mission type under
-                // that name would fail this cast.
+                // that name would fail this cast. A waypoint that expects no objects has none.
                 MissionWaypoint waypoints = (MissionWaypoint)mission;
-                if(waypoints.CurrentWaypoint.GatheredObjects[0].Count > 0)
+                if(waypoints.CurrentWaypoint.GatheredObjects?[0].Count > 0)
                     StartCoroutine(PickUp(waypoints.CurrentWaypoint.GatheredObjects[0][0]));
             }
 

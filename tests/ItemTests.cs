@@ -167,6 +167,19 @@ public class ItemTests : Game
     }
 
     [Fact]
+    public void TheBirdWalksFromTheDroppedCigaretteToTheFluteAndPicksItUp()
+    {
+        Start();
+        Reach<Cigarette>("Cigarette");
+        Press("Interact");
+        Move(Player, 6.2f, 0.2f);
+        Press("Interact");
+        Walk(0.2f, 1f);
+        Press("Interact");
+        Assert.Equal("Flute", Player.CarriedObject?.name);
+    }
+
+    [Fact]
     public void MusicalInstrumentPlaysAWaveringPitchWhileUsed()
     {
         Start();

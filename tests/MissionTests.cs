@@ -157,6 +157,21 @@ public class MissionTests : Game
     }
 
     [Fact]
+    public void TheCheatSucceedsTheAcornMissionBeforeTheFieldAndTheGiverOffersTheCats()
+    {
+        PlayerPrefs.SetInt(Nest, 1);
+        Start();
+        TalkToTheGiver();
+        Manager.MissionSystem.SucceedCurrentMission();
+        Run(1.2f);
+        Assert.Null(Nut.transform.parent);
+        Assert.True(Manager.SavingManager.LoadMission(Acorn));
+        TalkToTheGiver();
+        Assert.Same(Find(Cats), Manager.MissionSystem.CurrentMission);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
     public void CatTurnsInteractibleTalksAndIsSolvedByItsWaypoint()
     {
         PlayerPrefs.SetInt(Nest, 1);
