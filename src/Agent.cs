@@ -108,6 +108,7 @@ public class Agent : Interactible
 
         m_isDead = false;
         m_poodOn = false;
+        m_isDancing = false;
 
         SetRandomHumanType();
 
@@ -168,6 +169,8 @@ public class Agent : Interactible
         m_animator.SetInteger(m_idleAnimation, !m_singleIdleAnimation ? 0 : m_animationIndex);
 
         m_isDancing = false;
+        // Droppings taken while dancing were never followed by ResumeWalking, which clears this.
+        m_poodOn = false;
     }
 
     protected override void OnCollisionWithPoo()
@@ -415,8 +418,8 @@ public class Agent : Interactible
         {
             float value = UnityEngine.Random.Range(0f, 1f);
             // A roll at or below the gun probability picks a gun, e.g. 0.25 gives guns about a
-            // quarter of the time; an empty gun list fails to index.
-            Interactible[] pool = value <= m_gunProbability ? m_gunPrefabs : m_itemPrefabs;
+            // quarter of the time; with no guns the items are used.
+            Interactible[] pool = value <= m_gunProbability && m_gunPrefabs.Length > 0 ? m_gunPrefabs : m_itemPrefabs;
 
             int randomIndex = Random.Range(0, pool.Length);
 

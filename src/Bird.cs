@@ -160,8 +160,8 @@ public class Bird : Interactible
         m_cameraController.OnLand();
         m_collisionCollider.material = null;
 
-        // Landing empty starts a slow refill so the bird can poo again.
-        if(!HasFoodInStomach)
+        // Landing empty starts a slow refill so the bird can poo again, unless one is running.
+        if(!HasFoodInStomach && m_recoverFoodCoroutine == null)
         {
             m_recoverFoodCoroutine = StartCoroutine(RecoverFoodEaten());
         }

@@ -76,6 +76,7 @@ public class Cigarette : Interactible
         m_initialZScale = m_smokablePart.localScale.z;
         m_initialZPosition = m_smokablePart.localPosition.z;
         m_initialTipZPosition = m_tip.localPosition.z;
+        m_consumptionRatio = 1f;
         if (m_randomYRotation)
         {
             m_transform.localEulerAngles = m_transform.localEulerAngles.SetY(Random.Range(0f, 360f));

@@ -106,9 +106,8 @@ public class DragMovement : MonoBehaviour
         else
             sign = -1;
 
-        // Only the world z component of velocity feeds the ratio, so sliding along world x adds no
-        // ground drag.
-        float speedRatio = Mathf.Clamp01(Mathf.Abs(m_bird.Rigidbody.velocity.z) / m_bird.ThrustForces.TerminalGroundVelocity);
+        // The speed along the bird's forward axis feeds the ratio, whichever way the bird faces.
+        float speedRatio = Mathf.Clamp01(Mathf.Abs(m_bird.Transform.InverseTransformDirection(m_bird.Rigidbody.velocity).z) / m_bird.ThrustForces.TerminalGroundVelocity);
         Utils.ApplyForce(-m_bird.Transform.forward, m_groundDragForce * speedRatio * sign, ForceMode.Acceleration, m_bird.Rigidbody, false, true, 0.5f);
     }
 

@@ -135,6 +135,12 @@ public class InteractionHandler : MonoBehaviour
 
     private void Drop()
     {
+        // An item dropped while used ends its usage first, as its stop phase needs it carried.
+        if (m_isUsingItem)
+        {
+            m_isUsingItem = false;
+            m_bird.CarriedObject.OnStopUsage();
+        }
         m_bird.View.OnDrop();
         m_bird.CarriedObject.OnDrop(m_bird);
     }

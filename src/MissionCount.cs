@@ -52,6 +52,12 @@ public class MissionCount : Mission
         }
 
         base.OnMissionStart(missionSystem);
+        // A count mission's time limit runs from its start.
+        if (m_hasTimeLimit)
+        {
+            m_timer = m_timeLimit;
+            UnibusEvent.Unibus.Dispatch("StartTimer", m_timeLimit);
+        }
         UnibusEvent.Unibus.Dispatch<Mission>("MissionObjectives", this);
     }
 
@@ -170,7 +176,8 @@ public class MissionCount : Mission
     {
         if (m_objectiveOffset > 0)
         {
-            if(index == 0)
+            // Lines before the offset are plain text without a count.
+            if(index < m_objectiveOffset)
             {
                 return m_objectives[index];
             }

@@ -104,7 +104,8 @@ public class MissionGiver : Interactible
 
     private void OnMission(Mission mission)
     {
-        if(!HasThisMission(mission))
+        // The mission system sends null once its last mission succeeds.
+        if(mission == null || !HasThisMission(mission))
             return;
 
         if(mission.CurrentStatus == Mission.Status.SUCCEEDED)
@@ -112,7 +113,7 @@ public class MissionGiver : Interactible
             OnMissionSuccess(GetMissionIndex(mission));
 
             // Make the farmer pick up a chicken
-            if (mission.Name == m_missionName[1])
+            if (m_missionName.Length > 1 && mission.Name == m_missionName[1])
             {
                 // Assumes the second mission is a waypoint mission; any other mission type under
                 // that name would fail this cast. A waypoint that expects no objects has none.

@@ -31,8 +31,9 @@ public class MissionWaypoint : Mission
 
         if (validated)
         {
-            // The timer starts on the first validated waypoint, not when the mission starts.
-            if(m_waypointIndex == 0 && m_hasTimeLimit)
+            // The timer starts on the first validated waypoint, not when the mission starts, and
+            // is not started again when that waypoint is validated again while it runs.
+            if(m_waypointIndex == 0 && m_hasTimeLimit && m_timer <= 0)
             {
                 //Start timer
                 m_timer = m_timeLimit;
@@ -50,8 +51,8 @@ public class MissionWaypoint : Mission
         }
         else
         {
-            // A failed waypoint at index 0 makes this -1, which SetCurrentWaypoint cannot index.
-            m_waypointIndex--;
+            // A failed first waypoint stays the current one.
+            m_waypointIndex = Mathf.Max(0, m_waypointIndex - 1);
         }
 
         SetCurrentWaypoint(m_waypointIndex);

@@ -48,7 +48,7 @@ public class NPCCat : Interactible
 
     private void OnMission(Mission mission)
     {
-        if(mission.Name == "Sad cats" && mission.CurrentStatus == Mission.Status.STARTED)
+        if(mission != null && mission.Name == "Sad cats" && mission.CurrentStatus == Mission.Status.STARTED)
         {
             // Switches from non-interactible to interactible; calling it again would flip the
             // state back.

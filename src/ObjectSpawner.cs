@@ -168,7 +168,7 @@ public class ObjectSpawner : MonoBehaviour
         {
             // Only tracked in continuous mode, since the limit check in Update is the only reader
             // of this list.
-            m_foodSpawned.Add(poolable as Interactible);
+            m_foodSpawned.Add(objectTransform.GetComponent<Interactible>());
         }
     }
 

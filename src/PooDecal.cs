@@ -68,6 +68,8 @@ public class PooDecal : MonoBehaviour, IPoolable
     {
         gameObject.SetActive(true);
         m_pooler = ownerPool;
+        // A decal disabled mid-fade starts its fade over.
+        m_timer = 0f;
     }
 
 

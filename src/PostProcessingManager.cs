@@ -150,8 +150,9 @@ public class PostProcessingManager : MonoBehaviour
     System.Collections.IEnumerator LerpBloom(float toValue, float duration)
     {
         float timer = 0;
-        // Throws if the profile has no Bloom, although SetBloom itself tolerates a missing
-        // setting.
+        // A profile without this setting has nothing to fade.
+        if (m_bloomSetting == null)
+            yield break;
         float startValue = m_bloomSetting.intensity.value;
 
         while (timer < duration)
@@ -178,7 +179,9 @@ public class PostProcessingManager : MonoBehaviour
     System.Collections.IEnumerator LerpChromaticAberration(float toValue, float duration)
     {
         float timer = 0;
-        // Throws if the profile lacks ChromaticAberration, unlike the null-guarded setter.
+        // A profile without this setting has nothing to fade.
+        if (m_chromaticAberrationSetting == null)
+            yield break;
         float startValue = m_chromaticAberrationSetting.intensity.value;
 
         while (timer < duration)
@@ -203,7 +206,9 @@ public class PostProcessingManager : MonoBehaviour
     System.Collections.IEnumerator LerpLensDistortion(float toValue, float duration)
     {
         float timer = 0;
-        // Throws if the profile lacks LensDistortion, unlike the null-guarded setter.
+        // A profile without this setting has nothing to fade.
+        if (m_lensDistortionSetting == null)
+            yield break;
         float startValue = m_lensDistortionSetting.intensity.value;
 
         while (timer < duration)

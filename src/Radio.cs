@@ -80,9 +80,8 @@ public class Radio : Singleton<Radio>
 
         public void Update()
         {
-            // A negative timer means the channel is halted; Start leaves it at 0 even with no
-            // clips.
-            if (m_timer < 0) return;
+            // A negative timer means the channel is halted; a channel with no clips never moves on.
+            if (m_timer < 0 || m_audioClips.Count == 0) return;
             m_timer += Time.deltaTime;
             // Past the clip length the channel moves on and broadcasts "Radio" so listeners can
             // switch to the new song.

@@ -32,6 +32,8 @@ public class Sound : MonoBehaviour, IPoolable
     public void OnReturnToPool()
     {
         gameObject.SetActive(false);
+        // A sound stopped early must not be returned again by its pending timed return.
+        CancelInvoke(nameof(ReturnToPool));
         // Unparents so a sound attached to a moving object is not destroyed or dragged along while
         // idle in the pool.
         transform.SetParent(null);
@@ -53,9 +55,9 @@ public class Sound : MonoBehaviour, IPoolable
         // Looping sounds never return by themselves and must be ended with Stop.
         if (!soundData.SoundPack.Loop)
         {
-            // Remaining time in the trimmed range: a 4 s clip with range 0.25..0.75 starts at 1 s,
-            // so it returns after 3 - 1 = 2 s.
-            float invokeDuration = m_clipInfo.ClipStartEnd.y * m_clipInfo.Clip.length - m_audioSource.time;
+            // Remaining time in the trimmed range at the played pitch: a 4 s clip with range
+            // 0.25..0.75 starts at 1 s, so it returns after (3 - 1) / pitch s.
+            float invokeDuration = (m_clipInfo.ClipStartEnd.y * m_clipInfo.Clip.length - m_audioSource.time) / m_audioSource.pitch;
             Invoke(nameof(ReturnToPool), invokeDuration);
         }
     }

@@ -64,6 +64,8 @@ public class VFX : MonoBehaviour, IPoolable
 
     public void OnReturnToPool()
     {
+        // A VFX stopped early must not be stopped again by its pending timed stop once reused.
+        CancelInvoke(nameof(Stop));
         if(this.gameObject != null && this.gameObject.activeInHierarchy)
         {
             this.gameObject.SetActive(false);

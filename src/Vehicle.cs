@@ -69,10 +69,22 @@ public class Vehicle : Interactible
     /// </summary>
     private bool m_poodOn;
 
+    /// <summary>
+    /// The poo chance as set, which each spawn starts from again.
+    /// </summary>
+    private int m_initialPooAccidentPercentage;
+
+    protected override void Awake()
+    {
+        base.Awake();
+        m_initialPooAccidentPercentage = m_pooAccidentPercentage;
+    }
+
     public override void OnStart()
     {
         base.OnStart();
         m_poodOn = false;
+        m_pooAccidentPercentage = m_initialPooAccidentPercentage;
         if(m_playSoundRandomly)
         {
             m_randomSoundDelay = Random.Range(m_randomDelay.x, m_randomDelay.y);
@@ -187,7 +199,7 @@ public class Vehicle : Interactible
                 // and torque have no effect.
                 m_rigidBody.isKinematic = false;
                 StartCoroutine(ApplyForces());
-                SpawnCoins((int) m_onDetachCoinType);
+                SpawnCoins((int) m_onDetachCoinType, m_onDetachAmount);
                 // Marked solved so later hits and collisions no longer try to detach it.
                 m_isSolved = true;
             }
@@ -242,7 +254,7 @@ public class Vehicle : Interactible
         Utils.ApplyExplosionForce(m_explosionIntensity, m_explosionRadius, m_transform.position, m_explosionLiftForce);
         UnibusEvent.Unibus.Dispatch("PlayVFX", new VFXData(m_explosionVFXPack, m_transform.position));
         
-        SpawnCoins((int)m_onExplosionCoinType);
+        SpawnCoins((int)m_onExplosionCoinType, m_onExplosionAmount);
         // The looping smoke would otherwise go back to the pool under the vehicle and smoke again.
         for (int i = 0; i < m_smokePoints.Length; i++)
         {
@@ -290,6 +302,7 @@ public class Vehicle : Interactible
 
         while(timer < countdown)
         {
+            timer += Time.deltaTime;
             ApplyDamage(healthPerFrame);
             yield return null;
         }
@@ -299,7 +312,7 @@ public class Vehicle : Interactible
     /// <summary>
     /// Coins spawn only when a spawner is set and the player is within m_rewardDistance.
     /// </summary>
-    private void SpawnCoins(int coinType)
+    private void SpawnCoins(int coinType, int amount)
     {
         if (m_objectSpawner == null)
         {
@@ -315,7 +328,7 @@ public class Vehicle : Interactible
             return;
         }
 	    
-        // The coin type value is passed as the second argument, and the count is always 1.
-        m_objectSpawner.SpawnPrefabs(1, (int) coinType, true);
+        // The coin type value is passed as the second argument.
+        m_objectSpawner.SpawnPrefabs(amount, (int) coinType, true);
     }
 }

@@ -71,6 +71,13 @@ public class EatingTests : Game
         Assert.All(decals, d => Assert.InRange(d.GetComponent<MeshRenderer>().material.color.a, 0.4f, 0.8f));
         Run(4f);
         Assert.Empty(Decals());
+
+        // Turned off mid-fade, a decal used again starts its fade over.
+        HoldPoo(1f);
+        Run(2f);
+        foreach (PooDecal decal in Decals()) decal.gameObject.SetActive(false);
+        HoldPoo(1f);
+        Assert.All(Decals(), d => Assert.True(d.GetComponent<MeshRenderer>().material.color.a > 0.7f));
         Assert.Empty(Errors);
     }
 
@@ -94,6 +101,21 @@ public class EatingTests : Game
         Assert.InRange(Player.FoodEaten, 6f, 9f);
         Run(1.2f);
         Assert.Equal(15f, Player.FoodEaten, 3);
+    }
+
+    [Fact]
+    public void LandingAgainDuringTheRefillLetsFoodEatenLaterStop()
+    {
+        Start(false);
+        Run(0.5f);
+        Player.OnTakeOff();
+        Player.OnLand();
+        Run(1.5f);
+        Apples()[0].transform.position = Player.Position;
+        Application.RunFrames(3);
+        float eaten = Player.FoodEaten;
+        Run(2f);
+        Assert.Equal(eaten, Player.FoodEaten);
     }
 
     [Fact]
@@ -170,5 +192,24 @@ public class EatingTests : Game
         Run(1.1f);
         Assert.Equal(2, Spawned().Length);
         Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void ContinuousSpawningWithoutAPoolReplacesWhatIsEaten()
+    {
+        Start();
+        ((Dictionary<IPoolable, Pooler>)Manager.PoolerManager.Get("m_poolers")).Remove(Assets.Apple.GetComponent<IPoolable>());
+        GameObject orchard = Place("Orchard", new Vector3(20, 0, -20));
+        orchard.SetActive(false);
+        orchard.AddComponent<ObjectSpawner>().Set("m_amount", 1).Set("m_prefabs", new[] { Assets.Apple })
+            .Set("m_continuousSpawning", true).Set("m_spawnRate", 1f).Set("m_spawnOnStart", false);
+        orchard.SetActive(true);
+
+        Run(1.1f);
+        Interactible apple = Assert.Single(orchard.GetComponentsInChildren<Interactible>());
+        apple.transform.position = Player.Position;
+        Application.RunFrames(3);
+        Run(1.1f);
+        Assert.Single(orchard.GetComponentsInChildren<Interactible>());
     }
 }

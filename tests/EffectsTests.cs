@@ -43,12 +43,21 @@ public class EffectsTests : Game
         Assert.Equal(2f, source.minDistance);
         Assert.Equal(30f, source.maxDistance);
 
-        // 4 s clip, 0.25..0.75: it plays from 1 s to 3 s, then goes back.
-        Run(1.9f);
+        // 4 s clip, 0.25..0.75: it plays from 1 s to 3 s at its pitch, then goes back.
+        Run(2f / source.pitch - 0.1f);
         Assert.True(sound.gameObject.activeSelf);
         Run(0.2f);
         Assert.False(sound.gameObject.activeSelf);
         Assert.Same(sound, Play(new SoundData(Assets.Splash)));
+
+        // Stopped early and played again, it keeps playing past the first play's end.
+        Run(1f);
+        sound = Play(new SoundData(Pack3D(), "coui"));
+        Run(1f);
+        sound.Stop();
+        Assert.Same(sound, Play(new SoundData(Pack3D(), "coui")));
+        Run(1.6f);
+        Assert.True(sound.gameObject.activeSelf);
         Assert.Empty(Errors);
     }
 
@@ -125,6 +134,16 @@ public class EffectsTests : Game
 
         Unibus.Dispatch("PlayVFX", new VFXData(pack, position));
         Assert.Contains(Object.FindObjectsOfType<VFX>(), v => v.name.StartsWith("Small"));
+
+        // Stopped early and played again, it plays its whole duration once more.
+        var request = new VFXData(pack, position, "Big");
+        Unibus.Dispatch("PlayVFX", request);
+        Run(1f);
+        Unibus.Dispatch("StopVFX", request);
+        Assert.False(vfx.gameObject.activeSelf);
+        Unibus.Dispatch("PlayVFX", request);
+        Run(1.5f);
+        Assert.True(vfx.gameObject.activeSelf);
         Assert.Empty(Errors);
     }
 
@@ -162,6 +181,9 @@ public class EffectsTests : Game
     [Fact]
     public void ANewPostProcessEffectStopsTheLastFadesAndStartsItsOwnTime()
     {
+        // A profile with Bloom alone: the fades leave the missing settings alone.
+        Assets.Profile = ScriptableObject.CreateInstance<PostProcessProfile>();
+        Assets.Profile.AddSettings<Bloom>();
         Start();
         float Bloom() => Assets.Profile.settings.OfType<Bloom>().Single().intensity.value;
         var effect = Place("Smoke", Vector3.zero).AddComponent<PostProcessEffect>().Set("m_effects", new[]

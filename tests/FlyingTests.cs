@@ -124,6 +124,23 @@ public class FlyingTests : Game
     }
 
     [Fact]
+    public void TheBirdWalksAsFastAlongXAsAlongZ()
+    {
+        Start();
+        var speeds = new List<float>();
+        foreach (Vector3 heading in new[] { Vector3.right, Vector3.back })
+        {
+            Player.RotationMovement.AlignForwardToVector(heading);
+            Input.SetAxis("Vertical", 1);
+            Run(1f);
+            speeds.Add(Player.Speed);
+            Input.SetAxis("Vertical", 0);
+            Run(1f);
+        }
+        Assert.Equal(speeds[1], speeds[0], 0.05f);
+    }
+
+    [Fact]
     public void PressedAgainstTheFarmerTheBirdTurnsAwayAndWalksOff()
     {
         Start();

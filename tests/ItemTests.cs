@@ -114,7 +114,7 @@ public class ItemTests : Game
         Reach<BoomBox>("BoomBox");
         Press("Interact");
         Vector3 start = Player.Position;
-        Walk(0.3f, 2f);
+        Walk(0.5f, 2f);
         Assert.True(Player.Speed > 0.8f && Vector3.Distance(start, Player.Position) > 1.5f);
     }
 
@@ -140,6 +140,9 @@ public class ItemTests : Game
         Material tipMaterial = tip.GetComponent<MeshRenderer>().material;
         Bloom bloom = Assets.Profile.settings.OfType<Bloom>().Single();
         Press("Interact");
+        // A tap with no usage frame leaves it unsmoked.
+        Use(0f);
+        Assert.Equal(1f, (float)cigarette.Get("m_consumptionRatio"));
 
         Input.SetAxis("Poo", 1);
         Run(0.5f);
@@ -152,17 +155,17 @@ public class ItemTests : Game
         Assert.Equal(Mathf.Lerp(0.02f, 0.1f, left), tip.localPosition.z, 4);
         Assert.False(tipMaterial.IsKeywordEnabled("_EMISSION"));
         Assert.True(cigarette.GetComponent<ParticleSystem>().isPlaying);
-        Assert.Equal(1, Told("MissionNotification"));
+        Assert.Equal(2, Told("MissionNotification"));
         Run(2f);
         Assert.Equal(10 * (1 - left), bloom.intensity.value, 3);
 
         Use(0.7f);
         Assert.Equal(0f, (float)cigarette.Get("m_consumptionRatio"));
-        Assert.Equal(2, Told("MissionNotification"));
+        Assert.Equal(3, Told("MissionNotification"));
         Run(2f);
         Assert.Equal(10f, bloom.intensity.value, 3);
         Use(0.2f);
-        Assert.Equal(2, Told("MissionNotification"));
+        Assert.Equal(3, Told("MissionNotification"));
         Assert.Empty(Errors);
     }
 
@@ -192,6 +195,18 @@ public class ItemTests : Game
         Assert.True(pitches.Distinct().Count() > 30);
         Use(0f);
         Assert.False(audio.isPlaying);
+
+        // Dropped while played, it stops; picked up again, it plays again.
+        Input.SetAxis("Poo", 1);
+        Run(0.2f);
+        Press("Interact");
+        Assert.False(audio.isPlaying);
+        Input.SetAxis("Poo", 0);
+        Press("Interact");
+        Assert.NotNull(Player.CarriedObject);
+        Input.SetAxis("Poo", 1);
+        Run(0.2f);
+        Assert.True(audio.isPlaying);
     }
 
     [Fact]
@@ -239,6 +254,7 @@ public class ItemTests : Game
         copy.Set("m_isOn", true).OnStart();
         AudioSource on = copy.GetComponent<AudioSource>(), off = level.GetComponent<AudioSource>();
         Assert.Same(Assets.Song, on.clip);
+        Radio.Instance.Set("m_channels", ((Radio.Channel[])Radio.Instance.Get("m_channels")).Append(new Radio.Channel { Name = "Silence" }).ToArray());
         Channel(0).Set("m_timer", 29.9f);
         Run(0.2f);
         Assert.Equal(1, Told("Radio"));
@@ -248,6 +264,7 @@ public class ItemTests : Game
         Run(5f);
         Assert.Equal(2, Told("Radio"));
         Assert.Same(Assets.Song, on.clip);
+        Assert.Empty(Errors);
     }
 
     [Fact]

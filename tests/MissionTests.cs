@@ -61,6 +61,25 @@ public class MissionTests : Game
     }
 
     [Fact]
+    public void TimedCountMissionFailsWhenItsTimeRunsOutAndShowsItsPlainLines()
+    {
+        Start();
+        var timer = new List<float>();
+        UnibusEvent.Unibus.Subscribe<float>("StartTimer", timer.Add);
+        Mission nest = Find(Nest).Set("m_hasTimeLimit", true).Set("m_timeLimit", 5f).Set("m_objectiveOffset", 2)
+            .Set("m_objectives", new[] { "Leave the nest", "Find the tree", "Eat apples" });
+
+        TalkToTheGiver();
+        Assert.Equal(new[] { 5f }, timer);
+        Assert.Equal("Find the tree", nest.GetObjective(1));
+        Assert.Equal("Eat apples 0/3", nest.GetObjective(2));
+        Run(5.2f);
+        Assert.Equal(Mission.Status.FAILED, nest.CurrentStatus);
+        Assert.True(Giver.IsAllowed);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
     public void WaypointMissionFailsWhenItsTimerRunsOutAndIsOfferedAgain()
     {
         PlayerPrefs.SetInt(Nest, 1);
@@ -75,6 +94,7 @@ public class MissionTests : Game
 
         TalkToTheGiver();
         Assert.Same(acorn, Manager.MissionSystem.CurrentMission);
+        acorn.CurrentWaypoint.ValidateWaypoint(false);
         Assert.True(Node("Field").activeSelf);
         Assert.False(Node("Nest").activeSelf);
         Run(21f);
@@ -85,8 +105,12 @@ public class MissionTests : Game
         Assert.False(Node("Field").activeSelf);
         Assert.True(Node("Nest").activeSelf);
         Assert.Equal("Reach the field 1/2", acorn.GetObjective(0));
+        Run(10f);
+        acorn.CurrentWaypoint.ValidateWaypoint(false);
+        acorn.CurrentWaypoint.ValidateWaypoint(true);
+        Assert.Equal(new[] { "start 20" }, timer);
 
-        Run(20.2f);
+        Run(10.2f);
         Assert.Equal(Mission.Status.FAILED, acorn.CurrentStatus);
         Assert.Equal(new[] { "start 20", "stop" }, timer);
         Assert.False(Node("Nest").activeSelf);
@@ -128,6 +152,22 @@ public class MissionTests : Game
         Assert.Equal(Mission.Status.SUCCEEDED, Find(Nest).CurrentStatus);
         TalkToTheGiver();
         Assert.Same(Find(Acorn), Manager.MissionSystem.CurrentMission);
+        Manager.MissionSystem.SucceedCurrentMission();
+        Manager.MissionSystem.StartNextMission();
+        Manager.MissionSystem.SucceedCurrentMission();
+        Assert.Null(Manager.MissionSystem.CurrentMission);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void AGiverOfASingleMissionEndsIt()
+    {
+        Start();
+        Giver.Set("m_missionName", new[] { Nest });
+        TalkToTheGiver();
+        Manager.MissionSystem.SucceedCurrentMission();
+        Assert.Equal(Mission.Status.SUCCEEDED, Find(Nest).CurrentStatus);
+        Assert.True(Giver.Animator.GetBool("MissionEnd"));
         Assert.Empty(Errors);
     }
 

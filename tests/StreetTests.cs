@@ -109,6 +109,8 @@ public class StreetTests : Game
     [Fact]
     public void PooOnAPedestrianDropsItsItemPaysACoinAndStopsItFor4AndAHalfSeconds()
     {
+        // With no guns listed, a pedestrian takes one of its items.
+        Assets.Agent.GetComponent<Agent>().Set("m_gunPrefabs", new Interactible[0]).Set("m_gunProbability", 1f);
         StartStill();
         Listen("HumanPood");
         var sounds = new List<SoundData>();
@@ -116,12 +118,15 @@ public class StreetTests : Game
         var agent = (Agent)Spawner("Pedestrians").SplineWalkers[1].Interactible;
         Interactible gun = agent.CarriedObject;
         Assert.NotNull(gun);
-        Player.FoodEaten = 10f;
-        Player.Rigidbody.position = agent.transform.position + new Vector3(0, 1.7f, 0);
-
-        Input.SetAxis("Poo", 1f);
-        Application.RunFrames(2);
-        Input.SetAxis("Poo", 0f);
+        void PooOn()
+        {
+            Player.FoodEaten = 10f;
+            Player.Rigidbody.position = agent.transform.position + new Vector3(0, 1.7f, 0);
+            Input.SetAxis("Poo", 1f);
+            Application.RunFrames(2);
+            Input.SetAxis("Poo", 0f);
+        }
+        PooOn();
         Money coin = null;
         for (int i = 0; i < 30 && coin == null; i++)
         {
@@ -145,6 +150,17 @@ public class StreetTests : Game
         Near(stopped, agent.transform.position, 0.001f);
         Run(1f);
         Assert.True(agent.transform.position.z > stopped.z + 1f);
+
+        // Pood on while dancing, it is pood on again once the music has stopped.
+        Spawner("Pedestrians").Duration = 1e6f;
+        agent.OnBoomboxEnter();
+        PooOn();
+        Run(1f);
+        agent.OnBoomboxExit();
+        agent.Info.Note = "";
+        PooOn();
+        Run(1f);
+        Assert.Equal("Poo", agent.Info.Note);
         Assert.Empty(Errors);
     }
 
@@ -204,7 +220,8 @@ public class StreetTests : Game
             Assert.False(car.SplineWalker.enabled);
             Assert.False(car.Rigidbody.isKinematic);
         }
-        // 25 and 25 bring it to the threshold (0.5), where a one-second countdown eats the rest.
+        // Detached, it drops its three coins; 25 and 25 bring it to the threshold (0.5), where a one-second countdown eats the rest.
+        Assert.Equal(3, Object.FindObjectsOfType<Money>().Length);
         Assert.InRange(car.HealthRatio, 0.3f, 0.45f);
         Assert.Empty(m_told);
 
@@ -224,6 +241,7 @@ public class StreetTests : Game
         StartStill();
         SplineWalkersSpawner cars = Spawner("Cars"), people = Spawner("Pedestrians");
         Vehicle car = (Vehicle)cars.SplineWalkers[1].Interactible;
+        foreach (SplineWalker walker in people.SplineWalkers) ((Agent)walker.Interactible).OnBoomboxEnter();
         for (int i = 0; i < 2; i++)
         {
             var bullet = (Projectile)Manager.PoolerManager.GetItemFromPool(Assets.Bullet);
@@ -242,6 +260,10 @@ public class StreetTests : Game
         Assert.All(cars.SplineWalkers.Concat(people.SplineWalkers), w => Assert.True(w.Interactible.Rigidbody.isKinematic
             && w.Interactible.Rigidbody.velocity == Vector3.zero));
         Assert.Null(car.GetComponentInChildren<VFX>());
+        // Pedestrians killed while dancing come back able to dance.
+        foreach (SplineWalker walker in people.SplineWalkers) walker.Interactible.Info.Note = "";
+        foreach (SplineWalker walker in people.SplineWalkers) ((Agent)walker.Interactible).OnBoomboxEnter();
+        Assert.All(people.SplineWalkers, w => Assert.Equal("Dancing", w.Interactible.Info.Note));
         Assert.Empty(Errors);
     }
 
