@@ -261,8 +261,11 @@ public class StreetTests : Game
             && w.Interactible.Rigidbody.velocity == Vector3.zero));
         Assert.Null(car.GetComponentInChildren<VFX>());
         // Pedestrians killed while dancing come back able to dance.
-        foreach (SplineWalker walker in people.SplineWalkers) walker.Interactible.Info.Note = "";
-        foreach (SplineWalker walker in people.SplineWalkers) ((Agent)walker.Interactible).OnBoomboxEnter();
+        foreach (SplineWalker walker in people.SplineWalkers)
+        {
+            walker.Interactible.Info.Note = "";
+            ((Agent)walker.Interactible).OnBoomboxEnter();
+        }
         Assert.All(people.SplineWalkers, w => Assert.Equal("Dancing", w.Interactible.Info.Note));
         Assert.Empty(Errors);
     }
