@@ -399,16 +399,16 @@ public class Agent : Interactible
     {
         // The type index follows the mesh count; more meshes than HumanType values would give
         // names with no matching enum member.
-        int value = UnityEngine.Random.Range(0, m_meshes.Length);
+        int typeIndex = UnityEngine.Random.Range(0, m_meshes.Length);
 
-        m_humanType = (HumanType)value;
+        m_humanType = (HumanType)typeIndex;
 
         EquipItem();
         m_info.SubCategory = Utils.UpperCaseFirst(m_humanType.ToString().ToLower());
 
         if (m_randomizeType && m_skinnedMeshRenderer != null)
         {
-            m_skinnedMeshRenderer.sharedMesh = m_meshes[value];
+            m_skinnedMeshRenderer.sharedMesh = m_meshes[typeIndex];
         }
     }
 
@@ -416,10 +416,10 @@ public class Agent : Interactible
     {
         if (m_carriedObject == null && m_itemPrefabs.Length > 0)
         {
-            float value = UnityEngine.Random.Range(0f, 1f);
+            float roll = UnityEngine.Random.Range(0f, 1f);
             // A roll at or below the gun probability picks a gun, e.g. 0.25 gives guns about a
             // quarter of the time; with no guns the items are used.
-            Interactible[] pool = value <= m_gunProbability && m_gunPrefabs.Length > 0 ? m_gunPrefabs : m_itemPrefabs;
+            Interactible[] pool = roll <= m_gunProbability && m_gunPrefabs.Length > 0 ? m_gunPrefabs : m_itemPrefabs;
 
             int randomIndex = Random.Range(0, pool.Length);
 
@@ -435,11 +435,11 @@ public class Agent : Interactible
             return;
         }
 
-        float sqrDir = (m_gameManager.Player.Position - m_transform.position).sqrMagnitude;
+        float sqrDistance = (m_gameManager.Player.Position - m_transform.position).sqrMagnitude;
 
         // Coins only appear within the reward distance of the player, compared squared, e.g. 50
         // units means 2500.
-        if (sqrDir > m_rewardDistance * m_rewardDistance)
+        if (sqrDistance > m_rewardDistance * m_rewardDistance)
         {
             return;
         }

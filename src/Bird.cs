@@ -77,7 +77,7 @@ public class Bird : Interactible
     /// <summary>
     /// Fill from 0 to 1, e.g. 25 eaten of 100 gives 0.25.
     /// </summary>
-    public float m_stomachFullnessRatio => m_foodEaten / m_stomachCapacity;
+    public float StomachFullnessRatio => m_foodEaten / m_stomachCapacity;
     public bool HasFoodInStomach => m_foodEaten > 0;
     public int InitialMoney => m_initialMoney;
     public int CurrentMoney => m_currentMoney;
@@ -196,8 +196,8 @@ public class Bird : Interactible
     {
         // Compares against the terminal speed for the current state, so the ratio is 0..1 both in
         // air and on ground.
-        float speed = !this.IsOnGround ? ThrustForces.TerminalInAirVelocity : this.ThrustForces.TerminalGroundVelocity;
-        return Mathf.Clamp01(this.Speed / speed);
+        float terminalSpeed = !IsOnGround ? ThrustForces.TerminalInAirVelocity : ThrustForces.TerminalGroundVelocity;
+        return Mathf.Clamp01(Speed / terminalSpeed);
     }
 
     #endregion

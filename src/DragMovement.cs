@@ -79,18 +79,18 @@ public class DragMovement : MonoBehaviour
     private void ApplyInAirVerticalDrag()
     {
         float verticalDragDirection;
-        float angleToRight = Vector3.Angle(m_bird.Rigidbody.velocity, m_bird.Transform.up);
-        float angleToLeft = Vector3.Angle(m_bird.Rigidbody.velocity, -m_bird.Transform.up);
+        float angleToUp = Vector3.Angle(m_bird.Rigidbody.velocity, m_bird.Transform.up);
+        float angleToDown = Vector3.Angle(m_bird.Rigidbody.velocity, -m_bird.Transform.up);
         // Same sign rule as lateral drag, using up instead of right, so the force opposes vertical
         // drift.
-        if (angleToRight > angleToLeft)
+        if (angleToUp > angleToDown)
             verticalDragDirection = 1;
         else
             verticalDragDirection = -1;
         
-        float speedRatio = m_bird.GetSpeedRatio() * m_verticalDragForce;
+        float dragForce = m_bird.GetSpeedRatio() * m_verticalDragForce;
 
-        float drag = speedRatio * verticalDragDirection;
+        float drag = dragForce * verticalDragDirection;
         Utils.ApplyForce(m_bird.Transform.up, drag, ForceMode.Acceleration, m_bird.Rigidbody);
     }
 

@@ -117,9 +117,9 @@ public class MissionGiver : Interactible
             {
                 // Assumes the second mission is a waypoint mission; any other mission type under
                 // that name would fail this cast. A waypoint that expects no objects has none.
-                MissionWaypoint waypoints = (MissionWaypoint)mission;
-                if(waypoints.CurrentWaypoint.GatheredObjects?[0].Count > 0)
-                    StartCoroutine(PickUp(waypoints.CurrentWaypoint.GatheredObjects[0][0]));
+                MissionWaypoint missionWaypoint = (MissionWaypoint)mission;
+                if(missionWaypoint.CurrentWaypoint.GatheredObjects?[0].Count > 0)
+                    StartCoroutine(PickUp(missionWaypoint.CurrentWaypoint.GatheredObjects[0][0]));
             }
 
             // After the last mission the giver stays non-interactible and the finished state is

@@ -76,9 +76,9 @@ public class MissionWaypoint : Mission
 
         SetCurrentWaypoint(m_waypointIndex);
 
-        foreach (var m_location in m_locaters)
+        foreach (var location in m_locaters)
         {
-            m_location.SetActive(true);
+            location.SetActive(true);
         }
     }
 
@@ -118,9 +118,9 @@ public class MissionWaypoint : Mission
         // start hidden.
         m_waypoints = GetComponentsInChildren<Waypoint>();
 
-        foreach(Waypoint way  in m_waypoints)
+        foreach(Waypoint waypoint  in m_waypoints)
         {
-            way.ToggleWaypoint(false);
+            waypoint.ToggleWaypoint(false);
         }
     }
 

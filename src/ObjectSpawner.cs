@@ -215,8 +215,8 @@ public class ObjectSpawner : MonoBehaviour
         // otherwise GetChild throws.
         for (int i = 1; i < m_amount; i++)
         {
-            Transform trans = transform.GetChild(i);
-            trans.localPosition = Utils.SnapToLayer(trans.localPosition, m_yOffset, m_gameManager.LayerManager.Ground);
+            Transform child = transform.GetChild(i);
+            child.localPosition = Utils.SnapToLayer(child.localPosition, m_yOffset, m_gameManager.LayerManager.Ground);
         }
     }
 }

@@ -71,18 +71,18 @@ public class PoolerManager : MonoBehaviour
         return null;
     }
 
-    public IPoolable GetItemFromPool(IPoolable interactible)
+    public IPoolable GetItemFromPool(IPoolable poolable)
     {
-        if (interactible == null)
+        if (poolable == null)
         {
             return null;
         }
         
         // Unlike the GameObject overload this has no m_poolers null check, so calling it before
         // Init throws.
-        if (m_poolers.ContainsKey(interactible))
+        if (m_poolers.ContainsKey(poolable))
         {
-            return m_poolers[interactible].GetItemFromPool(this);
+            return m_poolers[poolable].GetItemFromPool(this);
         }
         return null;
     }
@@ -136,13 +136,13 @@ public class PoolerManager : MonoBehaviour
 
     void OnAccessoryUnlocked(Accessory unlockedAccessory)
     {
-        foreach (var a in m_accessories)
+        foreach (var accessory in m_accessories)
         {
             // Matching by reference; an accessory absent from m_accessories is neither flagged nor
             // saved.
-            if (a == unlockedAccessory)
+            if (accessory == unlockedAccessory)
             {
-                a.IsUnlocked = true;
+                accessory.IsUnlocked = true;
                 GameManager.Instance.SavingManager.Save(unlockedAccessory);
             }
         }
@@ -150,11 +150,11 @@ public class PoolerManager : MonoBehaviour
     
     void SetAccessoryFromSaveData()
     {
-        foreach (var a in m_accessories)
+        foreach (var accessory in m_accessories)
         {
             // Overwrites every flag with the saved value, so serialized unlock states are ignored
             // at load.
-            a.IsUnlocked = GameManager.Instance.SavingManager.Load(a);
+            accessory.IsUnlocked = GameManager.Instance.SavingManager.Load(accessory);
         }
     }
 }

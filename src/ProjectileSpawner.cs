@@ -34,7 +34,7 @@ public class ProjectileSpawner : MonoBehaviour
     private float m_cooldown = -1.0f;
     private bool m_canShoot = true;
 
-    private PoolerManager m_poolers;
+    private PoolerManager m_poolerManager;
     private float m_timer;
     private bool m_active = false;
 
@@ -72,7 +72,7 @@ public class ProjectileSpawner : MonoBehaviour
         }
     }
 
-    public void Fire(string fireSource = "")
+    public void Fire(string clipName = "")
     {
         if (IsOnCooldown)
         {
@@ -80,20 +80,20 @@ public class ProjectileSpawner : MonoBehaviour
         }
             
 
-        if (m_poolers == null)
-            m_poolers = GameManager.Instance.PoolerManager;
+        if (m_poolerManager == null)
+            m_poolerManager = GameManager.Instance.PoolerManager;
 
         // A fractional amount rounds up here; for example 1.5 spawns two projectiles, and zero or
         // less spawns none.
         for (int i = 0; i < m_amountPerLoad; i++)
         {
-            Projectile projectile = m_poolers.GetItemFromPool(m_projectile) as Projectile;
+            Projectile projectile = m_poolerManager.GetItemFromPool(m_projectile) as Projectile;
             projectile.Init(this);
         }
 
-        if (fireSource != string.Empty)
+        if (clipName != string.Empty)
         {
-            UnibusEvent.Unibus.Dispatch("PlaySound", new SoundData(m_soundPack, fireSource));
+            UnibusEvent.Unibus.Dispatch("PlaySound", new SoundData(m_soundPack, clipName));
         }
         else
             UnibusEvent.Unibus.Dispatch("PlaySound", new SoundData(m_soundPack));

@@ -85,10 +85,10 @@ public class RotationMovement : MonoBehaviour
     {
         verticalAxis = Mathf.Clamp(verticalAxis, -1.0f, 1.0f);
 
-        float targetValue = m_pitchSpeedCurve.Evaluate(Mathf.Abs(verticalAxis));
+        float targetPitchSpeed = m_pitchSpeedCurve.Evaluate(Mathf.Abs(verticalAxis));
         // This smoothed pitch speed is the step size used below for turning toward the target
         // pitch.
-        m_currentPitchSpeed = Mathf.MoveTowards(m_currentPitchSpeed, targetValue, m_airTurnSmoothingSpeed * Time.deltaTime);
+        m_currentPitchSpeed = Mathf.MoveTowards(m_currentPitchSpeed, targetPitchSpeed, m_airTurnSmoothingSpeed * Time.deltaTime);
 
         // Pitch changes only while the raw stick is off center; releasing the stick keeps the
         // current pitch.
@@ -96,9 +96,9 @@ public class RotationMovement : MonoBehaviour
         {
             // Nose above the horizon uses the lower limit in x, nose below uses y; with the
             // defaults, full input targets 45 or 85 degrees.
-            float maxAxisValue = Vector3.Dot(m_bird.Transform.forward, Vector3.up) > 0.0f ? m_pitchAngle.x : m_pitchAngle.y;
+            float maxPitchAngle = Vector3.Dot(m_bird.Transform.forward, Vector3.up) > 0.0f ? m_pitchAngle.x : m_pitchAngle.y;
             eulerAngle.x =
-                Mathf.MoveTowardsAngle(eulerAngle.x, verticalAxis * maxAxisValue, m_currentPitchSpeed * Time.deltaTime);
+                Mathf.MoveTowardsAngle(eulerAngle.x, verticalAxis * maxPitchAngle, m_currentPitchSpeed * Time.deltaTime);
         }
     }
 
@@ -106,12 +106,12 @@ public class RotationMovement : MonoBehaviour
     {
         horizontalAxis = Mathf.Clamp(horizontalAxis, -1.0f, 1.0f);
 
-        float targetValue = m_yawSpeedCurve.Evaluate(Mathf.Abs(horizontalAxis));
-        m_currentYawSpeed = Mathf.MoveTowards(m_currentYawSpeed, targetValue, m_airTurnSmoothingSpeed * Time.deltaTime);
+        float targetYawSpeed = m_yawSpeedCurve.Evaluate(Mathf.Abs(horizontalAxis));
+        m_currentYawSpeed = Mathf.MoveTowards(m_currentYawSpeed, targetYawSpeed, m_airTurnSmoothingSpeed * Time.deltaTime);
 
         // Uses the curve target directly, not the smoothed yaw speed, so yaw responds at once to
         // input.
-        eulerAngle.y += horizontalAxis * targetValue * Time.deltaTime;
+        eulerAngle.y += horizontalAxis * targetYawSpeed * Time.deltaTime;
     }
 
     private void ModifyZRotationFromInput(ref Vector3 eulerAngle, float horizontalAxis)
@@ -120,8 +120,8 @@ public class RotationMovement : MonoBehaviour
 
         // Rolls opposite to the turn input; with a 30 degree maximum, full right input targets -30
         // degrees.
-        float estimatedAngle = -horizontalAxis * m_maxAngleRollOf;
-        eulerAngle.z = Mathf.MoveTowardsAngle(eulerAngle.z, estimatedAngle, m_rollOfSpeed * Time.deltaTime);
+        float targetRollAngle = -horizontalAxis * m_maxAngleRollOf;
+        eulerAngle.z = Mathf.MoveTowardsAngle(eulerAngle.z, targetRollAngle, m_rollOfSpeed * Time.deltaTime);
     }
 
     public void RotateFromInputAccordingToCamera(float horizontal, float vertical)

@@ -101,7 +101,7 @@ public class Sound : MonoBehaviour, IPoolable
         // spatialBlend 0 makes them unused.
         if (!soundPack.Is3D) return true;
         m_audioSource.spread = soundPack.Spread;
-        m_audioSource.rolloffMode = soundPack.RollOfMode;
+        m_audioSource.rolloffMode = soundPack.RolloffMode;
         m_audioSource.minDistance = soundPack.MinMaxDistance.x;
         m_audioSource.maxDistance = soundPack.MinMaxDistance.y;
         return true;

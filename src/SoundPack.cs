@@ -50,7 +50,7 @@ public class SoundPack : ScriptableObject
 
     public bool Is3D => m_is3D;
     public float Spread => m_spread;
-    public AudioRolloffMode RollOfMode => m_rollOffMode;
+    public AudioRolloffMode RolloffMode => m_rollOffMode;
     public Vector2 MinMaxDistance => m_minMaxdistance;
 
 }

@@ -122,14 +122,14 @@ public class ThrustForces : MonoBehaviour
         m_bird.View.OnWingFlapPressed();
 
         // Flap force drops as speed rises and is zero at the full speed ratio.
-        float speedRatio = 1.0f - m_bird.GetSpeedRatio();
+        float remainingSpeedRatio = 1.0f - m_bird.GetSpeedRatio();
         // Apply forward Force
-        float forwardForce = m_wingFlapForwardForce * speedRatio;
+        float forwardForce = m_wingFlapForwardForce * remainingSpeedRatio;
         Utils.ApplyForce(m_bird.Transform.forward, forwardForce, ForceMode.Acceleration, m_bird.Rigidbody, false, false);
 
         // Apply verticalForce
         Vector3 upDirection = Vector3.Dot(Vector3.up, m_bird.Transform.forward) > 0.0f ? Vector3.up : m_bird.Transform.up;
-        float verticalForce = m_wingFlapUpForce * speedRatio;
+        float verticalForce = m_wingFlapUpForce * remainingSpeedRatio;
         Utils.ApplyForce(upDirection, verticalForce, ForceMode.Acceleration, m_bird.Rigidbody, false, false);
     }
 

@@ -293,7 +293,7 @@ public class Vehicle : Interactible
         float timer = 0f;
         // Damage per frame is sampled from this frame's deltaTime; with a 5 s countdown, 100
         // health and 0.02 s frames that is 100/5*0.02 = 0.4 per frame.
-        float healthPerFrame = (1 / countdown * m_health) * Time.deltaTime;
+        float damagePerFrame = (1 / countdown * m_health) * Time.deltaTime;
 
         for(int i = 0; i < m_smokePoints.Length; i++)
         {
@@ -303,7 +303,7 @@ public class Vehicle : Interactible
         while(timer < countdown)
         {
             timer += Time.deltaTime;
-            ApplyDamage(healthPerFrame);
+            ApplyDamage(damagePerFrame);
             yield return null;
         }
     }
@@ -320,10 +320,10 @@ public class Vehicle : Interactible
         }
 
         // Squared distances are compared, so the limit is squared too: 50 becomes 2500.
-        float distance = (m_gameManager.Player.Position - m_transform.position).sqrMagnitude;
+        float sqrDistance = (m_gameManager.Player.Position - m_transform.position).sqrMagnitude;
         
         
-        if (distance > (m_rewardDistance * m_rewardDistance))
+        if (sqrDistance > (m_rewardDistance * m_rewardDistance))
         {
             return;
         }
