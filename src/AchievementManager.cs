@@ -15,7 +15,7 @@ public class AchievementManager : MonoBehaviour
 	{
 		RegisterToUnibusEvents();
 		
-		m_savingManager = Singleton<GameManager>.Instance.SavingManager;
+		m_savingManager = GameManager.Instance.SavingManager;
 		for (int i = 0; i < m_achievements.Length; i++)
 		{
 			m_achievements[i].CurrentCount = m_savingManager.Load(m_achievements[i]);
@@ -67,9 +67,9 @@ public class AchievementManager : MonoBehaviour
 			HandleAchievement("FoodEaten" + food.Info.SubCategory);
 		});
 		
-		this.BindUntilDestroy<Interactible>("ObjectUsed", (Interactible obj) =>
+		this.BindUntilDestroy<Interactible>("ObjectUsed", (Interactible usedObject) =>
 		{
-			HandleAchievement("ObjectUsed" + obj.Info.SubCategory);
+			HandleAchievement("ObjectUsed" + usedObject.Info.SubCategory);
 		});
 
 		this.BindUntilDestroy("HumanKilled", () => 

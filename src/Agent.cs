@@ -237,10 +237,9 @@ public class Agent : Interactible
             return;
         }
 
-        Vector3 relativeSpeed = collision.relativeVelocity;
         // Squared magnitudes avoid a square root; with defaults, 5 to 15 units of relative speed
         // gives a hit and 15 or more a fall.
-        if (relativeSpeed.sqrMagnitude >= m_forceToHitReaction * m_forceToHitReaction)
+        if (collision.relativeVelocity.sqrMagnitude >= m_forceToHitReaction * m_forceToHitReaction)
         {
             if (collision.relativeVelocity.sqrMagnitude >= m_forceToFall * m_forceToFall)
             {
@@ -309,7 +308,7 @@ public class Agent : Interactible
 
         // The sign tells whether the bird struck from behind or in front; it picks the fall
         // animation and how long the agent stays down.
-        float dot = Vector3.Dot(m_transform.forward, Singleton<GameManager>.Instance.Player.Transform.forward);
+        float dot = Vector3.Dot(m_transform.forward, GameManager.Instance.Player.Transform.forward);
 
         m_animator.SetFloat(m_impactDirection, dot);
         m_animator.SetBool(m_fall, true);

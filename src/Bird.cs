@@ -65,7 +65,7 @@ public class Bird : Interactible
     public Transform Transform => m_transform;
     public Vector3 Position => m_transform.position;
     public bool IsOnGround => m_groundDetector.IsOnGround;
-    public float Speed => Vector3.Dot(this.Rigidbody.velocity,transform.forward); 
+    public float Speed => Vector3.Dot(Rigidbody.velocity,transform.forward); 
     public InteractionHandler InteractionHandler => m_interactionHandler;
     public Transform AttachPoint => m_attachPoint;
 
@@ -225,15 +225,14 @@ public class Bird : Interactible
     {
         // Ground hits give no feedback; only other environment hits above the threshold shake the
         // camera.
-        if(Utils.CompareLayers(collision.gameObject.layer, this.m_gameManager.LayerManager.Ground)) { return; }
-        var velocity = collision.relativeVelocity; 
+        if(Utils.CompareLayers(collision.gameObject.layer, m_gameManager.LayerManager.Ground)) { return; }
         // Compares squared values to avoid a square root: a threshold of 15 means over 225.
-        if(velocity.sqrMagnitude > m_minCollisionImpactForCamShake*m_minCollisionImpactForCamShake)
+        if(collision.relativeVelocity.sqrMagnitude > m_minCollisionImpactForCamShake*m_minCollisionImpactForCamShake)
         {
             m_gameManager.CameraController.StartCameraShake(new CameraShakeData(0.1f, collision.relativeVelocity.magnitude, 0.25f));
             m_liftForce.HitEnvironment = true;
             m_view.OnHit();
-            collision.contacts[0].normal.ApplyForce(0.5f, ForceMode.Impulse, this.m_rigidBody); 
+            collision.contacts[0].normal.ApplyForce(0.5f, ForceMode.Impulse, m_rigidBody); 
         }
     }
 

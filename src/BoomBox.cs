@@ -91,7 +91,7 @@ public class BoomBox : Interactible
     {
         if (m_isOn)
         {
-            Singleton<Radio>.Instance.PlayCurrentRadioSong(ref m_audioSource, m_radioChannelIndex);
+            Radio.Instance.PlayCurrentRadioSong(ref m_audioSource, m_radioChannelIndex);
         }
     }
 
@@ -99,7 +99,7 @@ public class BoomBox : Interactible
     {
         if (toggle)
         {
-            Singleton<Radio>.Instance.PlayCurrentRadioSong(ref m_audioSource, m_radioChannelIndex);
+            Radio.Instance.PlayCurrentRadioSong(ref m_audioSource, m_radioChannelIndex);
 
             m_volumeTrigger.SetActive(true);
             m_particleSystem.SetActive(true);
@@ -120,7 +120,7 @@ public class BoomBox : Interactible
         Unibus.Dispatch("ChangeRadioStation");
         // The index grows without limit; the radio receives it unwrapped.
         m_radioChannelIndex++;
-        Singleton<Radio>.Instance.PlayCurrentRadioSong(ref m_audioSource, m_radioChannelIndex);
+        Radio.Instance.PlayCurrentRadioSong(ref m_audioSource, m_radioChannelIndex);
     }
 
     /// <summary> Used to define behaviour when an agent enters the boombox's effect</summary>
@@ -128,7 +128,7 @@ public class BoomBox : Interactible
     {
         // Only colliders on the "Agent" layer are considered; the agent component may sit on a
         // parent object.
-        if (Utils.CompareLayers(other.gameObject.layer, LayerMask.GetMask(new string[] { "Agent" })))
+        if (Utils.CompareLayers(other.gameObject.layer, LayerMask.GetMask("Agent")))
         {
             var agent = other.GetComponentInParent<Agent>();
 
@@ -140,7 +140,7 @@ public class BoomBox : Interactible
     /// <summary> Used to define behaviour when an agent gets out of the boombox's effect </summary>
     private void OnTriggerExit(Collider other)
 	{
-        if (Utils.CompareLayers(other.gameObject.layer, LayerMask.GetMask(new string[] { "Agent" })))
+        if (Utils.CompareLayers(other.gameObject.layer, LayerMask.GetMask("Agent")))
         {
             var agent = other.GetComponentInParent<Agent>();
 

@@ -6,7 +6,7 @@ public class ContinueButton : MonoBehaviour
 	void Start()
 	{
 		// The key's presence marks a save to continue from; without it the button is hidden.
-		if (!PlayerPrefs.HasKey("Get out of the nest")) this.gameObject.SetActive(false);
+		if (!PlayerPrefs.HasKey("Get out of the nest")) gameObject.SetActive(false);
 
 	}
 }

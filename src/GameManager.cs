@@ -64,7 +64,7 @@ public class GameManager : Singleton<GameManager>
         }
     }
   
-    // Appeler apr√®s l'ajout de toutes les sc√®nes additives √† la sc√®ne principale
+    // Appeler après l'ajout de toutes les scènes additives à la scène principale
     public void Init()
     {
         SpawnPlayer();
@@ -81,7 +81,7 @@ public class GameManager : Singleton<GameManager>
     {
         // Without a mission system the cutscene manager is not looked up either, so
         // CutSceneManager stays null.
-        m_missionSystem = Singleton<MissionSystem>.Instance;
+        m_missionSystem = MissionSystem.Instance;
         if (m_missionSystem == null)
         {
             Debug.Log("No Mission system in this scene");
@@ -97,7 +97,7 @@ public class GameManager : Singleton<GameManager>
         m_cutSceneManager.GameManager = this;
     }
 
-    //Instantiation du player, a effectuer a l'entre de la sc√®ne de jeu
+    //Instantiation du player, a effectuer a l'entre de la scène de jeu
     private void SpawnPlayer()
     {
         // Spawned high up, then teleported to the object named "SpawnPoint", which must exist in

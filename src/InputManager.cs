@@ -90,7 +90,7 @@ public class InputManager : Singleton<InputManager>
         // before this Awake runs.
         m_gameManager = GetComponentInParent<GameManager>();
         m_cameraController = m_gameManager.CameraController;
-        this.BindUntilDestroy("CutScene", (bool status) => { OnCutScene(status); });
+        this.BindUntilDestroy<bool>("CutScene", OnCutScene);
     }
 
     void Update()
@@ -136,7 +136,7 @@ public class InputManager : Singleton<InputManager>
         m_startButtonDown = Input.GetButtonDown("Option");
         m_recenterCamera = Input.GetButtonDown("CenterCam");
         // Any non-zero trigger axis counts as pressed, in either direction.
-        m_rightTriggerDown = Input.GetAxis("Poo") != 0 ? true : false;
+        m_rightTriggerDown = Input.GetAxis("Poo") != 0;
         m_moveCameraToLeft = Input.GetButton("MoveCamToLeft");
         m_moveCameraToRight = Input.GetButton("MoveCamToRight");
 

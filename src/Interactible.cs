@@ -135,7 +135,7 @@ public class Interactible : MonoBehaviour, IPoolable
 
     public virtual void OnStart()
     {
-        m_gameManager = Singleton<GameManager>.Instance;
+        m_gameManager = GameManager.Instance;
     }
 
     /// <summary>
@@ -257,7 +257,7 @@ public class Interactible : MonoBehaviour, IPoolable
 
         if (m_gameManager == null)
         {
-            m_gameManager = Singleton<GameManager>.Instance;
+            m_gameManager = GameManager.Instance;
 
             if(m_gameManager == null)
             {
@@ -424,7 +424,7 @@ public class Interactible : MonoBehaviour, IPoolable
 
         if (m_gameManager == null)
         {
-            m_gameManager = Singleton<GameManager>.Instance;
+            m_gameManager = GameManager.Instance;
         }
     }
 

@@ -115,7 +115,7 @@ public class LoadingManager : Singleton<LoadingManager>
         // before the UI scene has finished.
         SceneManager.LoadSceneAsync("UI_Scene", LoadSceneMode.Additive);
         CleanMasterScene();
-        Singleton<GameManager>.Instance.Init();        
+        GameManager.Instance.Init();        
 
         m_levelLoading = false;
 

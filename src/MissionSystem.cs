@@ -35,11 +35,11 @@ public class MissionSystem : Singleton<MissionSystem>
     {
         set
         {
-            this.m_gameManager = value;
+            m_gameManager = value;
         }
         get
         {
-            return this.m_gameManager;
+            return m_gameManager;
         }
     }
 
@@ -118,7 +118,7 @@ public class MissionSystem : Singleton<MissionSystem>
 
         if(m_gameManager == null)
         {
-            m_gameManager = Singleton<GameManager>.Instance;
+            m_gameManager = GameManager.Instance;
         }
 
         foreach (Mission m in m_missions)

@@ -98,7 +98,7 @@ public class MissionWaypoint : Mission
     {
         base.EndMission(status);
 
-        /// Turn off waypoints.
+        // Turn off waypoints.
         foreach (Waypoint waypoint in m_waypoints)
         {
             waypoint.SetMission(null);

@@ -26,7 +26,7 @@ public class Money : MonoBehaviour, IPoolable
         {
             // The bird is looked up once in Awake; a coin created before the player exists never
             // moves.
-            m_playerBird = Singleton<GameManager>.Instance.Player;
+            m_playerBird = GameManager.Instance.Player;
         }
     }
 
@@ -48,7 +48,7 @@ public class Money : MonoBehaviour, IPoolable
 
     private void OnTriggerEnter(Collider other)
     {
-        if(Utils.CompareLayers(other.gameObject.layer, Singleton<GameManager>.Instance.LayerManager.PlayerCollider))
+        if(Utils.CompareLayers(other.gameObject.layer, GameManager.Instance.LayerManager.PlayerCollider))
         {
             // The bird is searched in parents because the touching collider may sit on a child
             // object.

@@ -43,7 +43,7 @@ public class OptionMenu : UIMenu
         base.OpenMenu();
         m_optionsToggle[0].Select();
         // Sent each time the menu opens, so listeners pick up the joystick state as it is now.
-        UnibusEvent.Unibus.Dispatch<bool>("JoystickPlugged", Singleton<InputManager>.Instance.JoystickPlugged);
+        UnibusEvent.Unibus.Dispatch<bool>("JoystickPlugged", InputManager.Instance.JoystickPlugged);
         
     }
 
@@ -71,8 +71,7 @@ public class OptionMenu : UIMenu
 	{
 		m_gameManager.SetOption("Flying cars", toggle);
 
-		var splineSpawners = FindObjectsOfType<SplineSpawnerVolume>();
-		foreach(SplineSpawnerVolume spawnerVolume in splineSpawners)
+		foreach(SplineSpawnerVolume spawnerVolume in FindObjectsOfType<SplineSpawnerVolume>())
 		{
 			// Flying cars raise every spawner volume by 50 units; turning them off returns the
 			// offset to 0.

@@ -40,8 +40,7 @@ public class PooDecal : MonoBehaviour, IPoolable
     {
         m_timer += Time.deltaTime;
         // With 5 s display time, at 2.5 s the alpha is 0.5.
-        Color color = Color.Lerp(m_initialColor, m_finalColor, m_timer / m_displayTime);
-        m_mesh.material.color = color;
+        m_mesh.material.color = Color.Lerp(m_initialColor, m_finalColor, m_timer / m_displayTime);
 
         if (m_timer >= m_displayTime)
         {

@@ -98,7 +98,7 @@ public class Projectile : Interactible
 
 		if (m_decalPrefab != null)
 		{
-			PooDecal decal = (PooDecal)Singleton<GameManager>.Instance.PoolerManager.GetItemFromPool(m_decalPrefab);
+			PooDecal decal = (PooDecal)GameManager.Instance.PoolerManager.GetItemFromPool(m_decalPrefab);
 			// Lifted 0.001 above the contact point to avoid flickering against the surface.
 			decal.Transform.position = collision.contacts[0].point + Vector3.up * 0.001f;
 			decal.Transform.up = collision.contacts[0].normal;

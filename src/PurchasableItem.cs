@@ -73,8 +73,7 @@ public class PurchasableItem : Interactible
         if (m_gameManager.Player.CurrentMoney >= m_price)
         {
             m_gameManager.Player.AffectMoney(-m_price);
-            // The prefab must implement IPoolable or this cast fails.
-            Interactible newItem = (Interactible)m_gameManager.PoolerManager.GetItemFromPool((IPoolable)m_prefab);
+            Interactible newItem = (Interactible)m_gameManager.PoolerManager.GetItemFromPool(m_prefab);
             m_gameManager.Player.Interact(newItem);
 
             Unibus.Dispatch<SoundData>("PlaySound", new SoundData(m_purchaseSoundPack, "Succeed"));

@@ -139,9 +139,7 @@ public class RotationMovement : MonoBehaviour
         if (m_bird.Rigidbody.velocity.sqrMagnitude > 0f && moveDirection != Vector3.zero)
         {
             Quaternion targetRotation = Quaternion.LookRotation(moveDirection);
-            Quaternion currentRotation = Quaternion.Slerp(m_bird.Rigidbody.rotation, targetRotation, m_groundTurnSmoothingSpeed * Time.deltaTime);
-
-            m_bird.Transform.rotation = currentRotation;
+            m_bird.Transform.rotation = Quaternion.Slerp(m_bird.Rigidbody.rotation, targetRotation, m_groundTurnSmoothingSpeed * Time.deltaTime);
         }
     }
 

@@ -24,7 +24,7 @@ public class SoundManager : MonoBehaviour
     private void OnPlaySound(SoundData soundData)
     {
         if (soundData.SoundPack == null) return;
-        var sound = (Sound)GameManager.Instance.PoolerManager.GetItemFromPool((IPoolable)m_soundPrefab);
+        var sound = (Sound)GameManager.Instance.PoolerManager.GetItemFromPool(m_soundPrefab);
         sound.transform.position = soundData.Position;
         sound.Play(soundData);
     }

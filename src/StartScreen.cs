@@ -24,15 +24,15 @@ public class StartScreen : MonoBehaviour
 		{
 			m_inputPressed = true;
 			GameManager.Instance.CutSceneManager.StartNextCutScene();
-			StartCoroutine(this.Fade(m_canvasGroup[0], 0, 2, 0));
-			StartCoroutine(this.Fade(m_canvasGroup[1], 0, 2, 0));
-			StartCoroutine(this.Fade(m_canvasGroup[2], 0, 2, 0));
+			StartCoroutine(Fade(m_canvasGroup[0], 0, 2, 0));
+			StartCoroutine(Fade(m_canvasGroup[1], 0, 2, 0));
+			StartCoroutine(Fade(m_canvasGroup[2], 0, 2, 0));
 			m_canvasGroup[2].gameObject.GetComponent<CanvasAlphaBlink>().enabled = false;
 			// Group 3 starts 2 seconds later and fades over 5 seconds, and EndCutScene fades it
 			// back in after.
-			StartCoroutine(this.Fade(m_canvasGroup[3], 0, 5, 2));
-			StartCoroutine(this.Fade(m_canvasGroup[4], 0, 2, 3));
-			StartCoroutine(this.Fade(m_canvasGroup[5], 0, 2, 3));
+			StartCoroutine(Fade(m_canvasGroup[3], 0, 5, 2));
+			StartCoroutine(Fade(m_canvasGroup[4], 0, 2, 3));
+			StartCoroutine(Fade(m_canvasGroup[5], 0, 2, 3));
 		}
 	}
 
@@ -72,10 +72,10 @@ public class StartScreen : MonoBehaviour
 		// Turns the player to face opposite the AI bird's forward direction.
 		m_birdPlayer.RotationMovement.AlignForwardToVector(m_birdAI.transform.forward * -1);
 		// The hearts appear one second apart, and group 6 shows last after 7 seconds.
-		StartCoroutine(this.Fade(m_hearts[1], 1, 3, 1));
-		StartCoroutine(this.Fade(m_hearts[0], 1, 3, 2));
-		StartCoroutine(this.Fade(m_canvasGroup[3], 1, 3, 4));
-		StartCoroutine(this.Fade(m_canvasGroup[6], 1, 2, 7));
+		StartCoroutine(Fade(m_hearts[1], 1, 3, 1));
+		StartCoroutine(Fade(m_hearts[0], 1, 3, 2));
+		StartCoroutine(Fade(m_canvasGroup[3], 1, 3, 4));
+		StartCoroutine(Fade(m_canvasGroup[6], 1, 2, 7));
 	}
 
 	private void OnCameraMovement(string name)

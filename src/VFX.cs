@@ -32,8 +32,7 @@ public class VFX : MonoBehaviour, IPoolable
         {
             // Only the first particle system's duration sets the lifetime, so it should be the
             // longest one.
-            var duration = m_particleSystems[0].main.duration;
-            Invoke(nameof(Stop), duration);
+            Invoke(nameof(Stop), m_particleSystems[0].main.duration);
         }
     }
 
@@ -66,9 +65,9 @@ public class VFX : MonoBehaviour, IPoolable
     {
         // A VFX stopped early must not be stopped again by its pending timed stop once reused.
         CancelInvoke(nameof(Stop));
-        if(this.gameObject != null && this.gameObject.activeInHierarchy)
+        if(gameObject != null && gameObject.activeInHierarchy)
         {
-            this.gameObject.SetActive(false);
+            gameObject.SetActive(false);
         }
     }
 

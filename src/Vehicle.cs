@@ -329,6 +329,6 @@ public class Vehicle : Interactible
         }
 	    
         // The coin type value is passed as the second argument.
-        m_objectSpawner.SpawnPrefabs(amount, (int) coinType, true);
+        m_objectSpawner.SpawnPrefabs(amount, coinType, true);
     }
 }
