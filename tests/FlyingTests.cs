@@ -30,7 +30,7 @@ public class FlyingTests : Game
 
     static bool RunUntil(Func<bool> done, float seconds)
     {
-        for (int i = 0; i < seconds * 60 && !done(); i++)
+        for (int i = 0; i < seconds * Application.targetFrameRate && !done(); i++)
         {
             Application.RunFrame();
         }

@@ -92,9 +92,9 @@ namespace UnityEngine
             {
                 Vector3 v = velocity + m_Accel * dt + m_DeltaV;
                 if (m_UseGravity) v += Physics.gravity * dt;
-                velocity = v = Free(v * MathF.Max(0f, 1f - m_Drag * dt), 2);
+                velocity = v = Free(v * MathF.Max(0f, 1f - m_Drag * dt), (int)RigidbodyConstraints.FreezePositionX);
                 transform.position += v * dt;
-                Vector3 w = angularVelocity = Free(angularVelocity + m_AngAccel * dt + m_AngDeltaV, 16);
+                Vector3 w = angularVelocity = Free(angularVelocity + m_AngAccel * dt + m_AngDeltaV, (int)RigidbodyConstraints.FreezeRotationX);
                 float speed = w.magnitude;
                 if (speed > 0f)
                 {
@@ -327,7 +327,7 @@ namespace UnityEngine
                     Vector3 normal = Axis(k, sign);
                     if (depth > 0f)
                     {
-                        bool moveA = dynamicA && !ra.Frozen(2, k), moveB = dynamicB && !rb.Frozen(2, k);
+                        bool moveA = dynamicA && !ra.Frozen((int)RigidbodyConstraints.FreezePositionX, k), moveB = dynamicB && !rb.Frozen((int)RigidbodyConstraints.FreezePositionX, k);
                         float push = moveA && moveB ? depth * 0.5f : depth, rest = MathF.Min(push, LeftOverlap);
                         if (moveA) Push(ra, normal * (push - rest));
                         if (moveB) Push(rb, normal * (rest - push));
