@@ -74,9 +74,9 @@ namespace UnityEngine
             else deltaV += f;
         }
 
-        internal bool Frozen(int first, int axis) { return ((int)m_Constraints & (first << axis)) != 0; }
+        internal bool Frozen(RigidbodyConstraints first, int axis) { return ((int)m_Constraints & ((int)first << axis)) != 0; }
 
-        Vector3 Free(Vector3 v, int first)
+        Vector3 Free(Vector3 v, RigidbodyConstraints first)
         {
             return new Vector3(Frozen(first, 0) ? 0f : v.x, Frozen(first, 1) ? 0f : v.y, Frozen(first, 2) ? 0f : v.z);
         }
@@ -92,9 +92,9 @@ namespace UnityEngine
             {
                 Vector3 v = velocity + m_Accel * dt + m_DeltaV;
                 if (m_UseGravity) v += Physics.gravity * dt;
-                velocity = v = Free(v * MathF.Max(0f, 1f - m_Drag * dt), (int)RigidbodyConstraints.FreezePositionX);
+                velocity = v = Free(v * MathF.Max(0f, 1f - m_Drag * dt), RigidbodyConstraints.FreezePositionX);
                 transform.position += v * dt;
-                Vector3 w = angularVelocity = Free(angularVelocity + m_AngAccel * dt + m_AngDeltaV, (int)RigidbodyConstraints.FreezeRotationX);
+                Vector3 w = angularVelocity = Free(angularVelocity + m_AngAccel * dt + m_AngDeltaV, RigidbodyConstraints.FreezeRotationX);
                 float speed = w.magnitude;
                 if (speed > 0f)
                 {
@@ -327,7 +327,7 @@ namespace UnityEngine
                     Vector3 normal = Axis(k, sign);
                     if (depth > 0f)
                     {
-                        bool moveA = dynamicA && !ra.Frozen((int)RigidbodyConstraints.FreezePositionX, k), moveB = dynamicB && !rb.Frozen((int)RigidbodyConstraints.FreezePositionX, k);
+                        bool moveA = dynamicA && !ra.Frozen(RigidbodyConstraints.FreezePositionX, k), moveB = dynamicB && !rb.Frozen(RigidbodyConstraints.FreezePositionX, k);
                         float push = moveA && moveB ? depth * 0.5f : depth, rest = MathF.Min(push, LeftOverlap);
                         if (moveA) Push(ra, normal * (push - rest));
                         if (moveB) Push(rb, normal * (rest - push));
